@@ -1,0 +1,10 @@
+using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
+
+namespace UiPath.Studio.DataBaseServer.DataAccess.Models.Database;
+
+/// <summary>
+/// Represents an <see cref="ObjectReference"/> record that was serialized into the database.
+/// </summary>
+public sealed class ObjectReferenceDbRecord : ChunkedWorkflowReferences<ObjectReference>
+{
+}

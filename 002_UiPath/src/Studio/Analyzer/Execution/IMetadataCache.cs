@@ -1,0 +1,8 @@
+namespace UiPath.Studio.Analyzer.Execution
+{
+    internal interface IMetadataCache
+    {
+        void ProcessResult(ExecutionResult executionResult);
+        void Clear();
+    }
+}

@@ -1,0 +1,10 @@
+namespace UiPath.Studio.Analyzer.Execution
+{
+    internal interface IProcessingJob
+    {
+        string JobId { get; }
+        ITicket Ticket { get; }
+        ExecutionResult Execute();
+        void ClearChildJobs();
+    }
+}

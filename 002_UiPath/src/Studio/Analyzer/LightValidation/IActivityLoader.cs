@@ -1,0 +1,9 @@
+using System.Activities;
+
+namespace UiPath.Studio.Analyzer.LightValidation
+{
+    public interface IActivityLoader
+    {
+        Activity Load(string path);
+    }
+}

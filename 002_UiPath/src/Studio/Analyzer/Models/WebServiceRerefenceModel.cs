@@ -1,0 +1,9 @@
+namespace UiPath.Studio.Analyzer.Models;
+
+internal sealed class WebServiceRerefenceModel : IWebServiceRerefence
+{
+    public string Name { get; set; }
+    public string WebDocumentUri { get; set; }
+    public string WebServiceType { get; set; }
+    public IReadOnlyCollection<string> Assemblies { get; set; } = new List<string>();
+}

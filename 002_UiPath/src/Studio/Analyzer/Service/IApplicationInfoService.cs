@@ -1,0 +1,9 @@
+using System;
+
+namespace UiPath.Studio.Analyzer.Service
+{
+    public interface IApplicationInfoService
+    {
+        Version CurrentVersion { get; }
+    }
+}

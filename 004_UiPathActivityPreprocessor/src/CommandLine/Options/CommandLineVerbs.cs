@@ -1,0 +1,6 @@
+namespace UiPath.ActivityPreprocessor.CommandLine.Options;
+
+public static class CommandLineVerbs
+{
+    public const string Run = "run";
+}

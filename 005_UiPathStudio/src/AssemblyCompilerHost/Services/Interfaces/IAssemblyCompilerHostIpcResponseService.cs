@@ -1,0 +1,6 @@
+namespace UiPath.Studio.AssemblyCompilerHost.Services.Interfaces;
+
+public interface IAssemblyCompilerHostIpcResponseService
+{
+    Task ReportProgress(string progress);
+}
