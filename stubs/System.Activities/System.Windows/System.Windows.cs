@@ -1,0 +1,73 @@
+// Stand-in for the WPF types the programs name: the content-property and xmlns attributes that the XAML loader reads,
+// a dispatcher that runs work on the calling thread, and FrameworkElement as a bare type. WPF itself is not rebuilt.
+namespace System.Windows.Markup
+{
+    /// <summary>Names the property that an element's child content goes to.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute() { }
+        public ContentPropertyAttribute(string name) => Name = name;
+        public string Name { get; }
+    }
+
+    /// <summary>Maps an XML namespace of XAML to a CLR namespace of the assembly that carries the attribute.</summary>
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class XmlnsDefinitionAttribute : Attribute
+    {
+        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace)
+        {
+            XmlNamespace = xmlNamespace;
+            ClrNamespace = clrNamespace;
+        }
+
+        public string XmlNamespace { get; }
+        public string ClrNamespace { get; }
+    }
+}
+
+namespace System.Windows
+{
+    public class FrameworkElement
+    {
+    }
+}
+
+namespace System.Windows.Threading
+{
+    public enum DispatcherPriority
+    {
+        Inactive = 0,
+        SystemIdle = 1,
+        ApplicationIdle = 2,
+        ContextIdle = 3,
+        Background = 4,
+        Input = 5,
+        Loaded = 6,
+        Render = 7,
+        DataBind = 8,
+        Normal = 9,
+        Send = 10
+    }
+
+    /// <summary>Runs work on the calling thread: there is no message loop to hand it to.</summary>
+    public sealed class Dispatcher
+    {
+        [ThreadStatic] private static Dispatcher _current;
+
+        private Dispatcher() => Thread = global::System.Threading.Thread.CurrentThread;
+
+        /// <summary>The dispatcher of the calling thread, made on first use.</summary>
+        public static Dispatcher CurrentDispatcher => _current ??= new Dispatcher();
+
+        public global::System.Threading.Thread Thread { get; }
+
+        public bool HasShutdownStarted { get; private set; }
+
+        public void Invoke(Action callback) => callback();
+
+        public TResult Invoke<TResult>(Func<TResult> callback) => callback();
+
+        public void BeginInvokeShutdown(DispatcherPriority priority) => HasShutdownStarted = true;
+    }
+}
