@@ -14,7 +14,7 @@ using CommandLineServices = UiPath.ActivityPreprocessor.CommandLine;
 
 public static class ServiceRegistry
 {
-    public static void RegisterStandalone(IServiceLocator serviceLocator)
+    public static void RegisterCommon(IServiceLocator serviceLocator)
     {
         // Resolving IFileSystem lets the generators and writers take file access by injection
         // instead of touching the disk directly.

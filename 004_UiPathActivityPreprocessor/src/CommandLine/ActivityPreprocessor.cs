@@ -52,16 +52,16 @@ public class ActivityPreprocessor : IActivityPreprocessor
                     return;
                 }
 
-                var prerequisites = LoadPrerequisites(parentScope, programArgs);
+                var prerequisites = LoadPrerequisites(innerScope, programArgs);
 
                 if (prerequisites.MergeRequests.Any())
                 {
-                    _workflowGenerator.Generate(parentScope, programArgs.ProjectDirectory, prerequisites.MergeRequests);
+                    _workflowGenerator.Generate(innerScope, programArgs.ProjectDirectory, prerequisites.MergeRequests);
                 }
 
                 if (prerequisites.CodeGenerationRequests.Any())
                 {
-                    _codeGenerator.Generate(parentScope,
+                    _codeGenerator.Generate(innerScope,
                         prerequisites.CodeGenerationRequests,
                         CodeSourceParseUtil.GenerateValidNamespace(programArgs.ProjectName),
                         programArgs.ProjectDirectory);

@@ -6,6 +6,7 @@ using System.Text;
 using CommandLine;
 using UiPath.ActivityPreprocessor.CommandLine.Interfaces;
 using UiPath.ActivityPreprocessor.CommandLine.Options;
+using UiPath.ActivityPreprocessor.Interfaces;
 using UiPath.ActivityPreprocessor.Logging;
 using UiPath.ActivityPreprocessor.Properties;
 using UiPath.Packaging.E2ETracing;
