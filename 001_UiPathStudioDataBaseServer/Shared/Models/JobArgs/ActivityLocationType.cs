@@ -1,0 +1,8 @@
+namespace UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
+
+public enum ActivityLocationType
+{
+    Argument,
+    Variable,
+    Property,
+}

@@ -1,0 +1,5 @@
+namespace UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
+
+public sealed class QueryReferencedFilesArgs : DataBaseParseArgs
+{
+}

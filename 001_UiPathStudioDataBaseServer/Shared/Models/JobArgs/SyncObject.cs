@@ -1,0 +1,6 @@
+namespace UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
+
+public sealed class SyncObject
+{
+    public ActivityReference Activity { get; set; }
+}
