@@ -20,7 +20,7 @@ public interface IWorkflowModel : IFileModel
     IProjectSummary Project { get; }
 }
 
-public interface IVariableContainer : IInspectionObject
+public interface IVariableContainer : IWorkflowElement
 {
     IReadOnlyCollection<IVariableModel> Variables { get; }
 }
@@ -34,6 +34,11 @@ public interface IActivityModel : IVariableContainer
     IReadOnlyCollection<IActivityModel> Children { get; }
     IActivityModel Parent { get; }
     IActivityContext Context { get; }
+    string ToolboxName => null;
+    bool SupportsSyncObjects => false;
+    bool SupportsObjectReferences => false;
+    IReadOnlyCollection<string> ObjectReferences => [];
+    IEnumerable<UiPath.Studio.Activities.Api.PackageBindings.PackageBindingModel> PackageBindings => null;
 }
 
 public interface IActivityContext
@@ -48,6 +53,7 @@ public interface IMemberModel
     string DisplayName { get; }
     string Type { get; }
     string DefinedExpression { get; }
+    bool HasLiteralExpression => false;
 }
 
 public interface IVariableModel : IMemberModel
@@ -57,6 +63,7 @@ public interface IVariableModel : IMemberModel
 
 public enum ArgumentDirection
 {
+    None,
     In,
     Out,
     InOut,

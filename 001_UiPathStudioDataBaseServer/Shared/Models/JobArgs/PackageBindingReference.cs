@@ -1,4 +1,4 @@
-using UiPath.Studio.DataBaseServer.Shared.Models.Workflow;
+using UiPath.Studio.Activities.Api.PackageBindings;
 
 namespace UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
 
