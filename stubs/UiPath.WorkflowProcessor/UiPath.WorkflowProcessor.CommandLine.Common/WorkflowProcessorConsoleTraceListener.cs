@@ -15,7 +15,7 @@ public class WorkflowProcessorConsoleTraceListener : TraceListener
     public override void WriteLine(string message)
     {
         _pending.Append(message);
-        Logger.Write(Logger.LogLevel.Info, _pending.ToString(), Categories.General, "Trace");
+        Logger.Write(Logger.LogLevel.Info, _pending.ToString().TrimEnd(), Categories.General, "Trace");
         _pending.Clear();
     }
 }
