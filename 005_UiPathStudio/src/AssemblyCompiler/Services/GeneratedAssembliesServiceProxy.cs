@@ -6,6 +6,7 @@ using UiPath.Studio.AssemblyCompiler.Host.Services.Interfaces;
 using UiPath.Studio.AssemblyCompilerHost.Interfaces;
 using UiPath.Studio.AssemblyCompilerHost.Services.Interfaces;
 using UiPath.Studio.AssemblyCompilerHost.Shared.Models.JobArgs;
+using UiPath.Studio.AssemblyCompilerHost.Shared.Services;
 using UiPath.Studio.Contracts;
 using UiPath.Studio.Contracts.Logs;
 using UiPath.Studio.Contracts.Packaging;
@@ -68,7 +69,7 @@ public sealed class GeneratedAssembliesServiceProxy : GeneratedAssembliesRepairS
 
     private async Task<IEnumerable<string>> RepairGeneratedAssemblies(AssemblyCompilerHostServerInitArgs initArgs, IProgress<string> progress, CancellationToken cancellationToken)
     {
-        var generatedAssemblies = await _hostAdapter.Value.StartServicesRepair(initArgs, new()
+        var generatedAssemblies = await _hostAdapter.Value.StartServicesRepair(initArgs, new AssemblyCompilerHostServiceCallArgs
         {
             CancellationToken = cancellationToken,
             OnProgressChanged = jobProgress => progress.Report(jobProgress.AssembliesProviderName)

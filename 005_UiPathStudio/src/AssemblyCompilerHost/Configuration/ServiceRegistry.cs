@@ -39,6 +39,8 @@ using UiPath.Studio.Workflow.Shared.FileSystem;
 using UiPath.WebService.AssemblyGeneration;
 using UiPath.WebService.AssemblyGeneration.ActivitiesGenerator.Service;
 using UiPath.Studio.AssemblyCompilerHost.Interfaces;
+using UiPath.Studio.AssemblyCompiler.Host.Services;
+using UiPath.Studio.Contracts.Profile;
 
 namespace UiPath.Studio.AssemblyCompilerHost.Configuration
 {
@@ -51,14 +53,14 @@ namespace UiPath.Studio.AssemblyCompilerHost.Configuration
             serviceLocator.RegisterType<IPackagerAssemblyResolver, PackagerAssemblyResolver>(RegistrationType.Transient);
             serviceLocator.RegisterType<IAssemblyCompilerHostIpcService, IProjectAssemblyRepairService, AssemblyCompilerHostIpcService>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IIpcServer, AssemblyCompilerHostIpcServer>(RegistrationType.Singleton);
-            serviceLocator.RegisterType<IAssemblyCompilerHostIpcResponseService, AssemblyCompilerHostIpcResponseService>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<IAssemblyCompilerHostIpcResponseService, AssemblyCompilerHostIpcResponseService>(RegistrationType.Transient);
             
             serviceLocator.RegisterType<IFileSystem, FileSystem>(RegistrationType.Transient);
             
             serviceLocator.RegisterType<ITimer, TimerWrapper>();
             serviceLocator.RegisterType<IProcessService, ProcessService>();
             serviceLocator.RegisterType<IProcess, ProcessWrapper>(RegistrationType.Singleton);
-            serviceLocator.RegisterType<ICoreIpcMessage<HandshakeArgs>, CoreIpcMessageWrapper<HandshakeArgs>>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<ICoreIpcMessage<HandshakeArgs>, CoreIpcMessageWrapper<HandshakeArgs>>(RegistrationType.Transient);
             serviceLocator.RegisterType<IWorkflowProjectRepository, WorkflowProjectRepository>();
             
             serviceLocator.RegisterType<IOutputLoggerService, UiPath.Studio.Workflow.Shared.Logging.RedirectingOutputLoggerService>(RegistrationType.Transient);
@@ -91,6 +93,7 @@ namespace UiPath.Studio.AssemblyCompilerHost.Configuration
             
             serviceLocator.RegisterType<IEntitiesInstallerProjectService, EntitiesInstallerProjectService>();
             serviceLocator.RegisterType<IExtendedFileSystemWrapper, NoOpExtendedFileSystemWrapper>();
+            serviceLocator.RegisterType<IProfile, NoOpProfileService>(RegistrationType.Singleton);
             
             serviceLocator.RegisterInstance<IServiceResolver>(serviceLocator);
             serviceLocator.RegisterType<IAssemblyProviderCollection, AssemblyProviderCollection>();

@@ -41,5 +41,6 @@ public sealed class AssemblyCompilerHostIpcFactory : IpcFactoryBase<IAssemblyCom
 
     public delegate IAssemblyCompilerHostIpcFactory Factory(string friendlyName,
         IAssemblyCompilerHostIpcCallback callback,
-        IProcessObserver processObserver);
+        IProcessObserver processObserver,
+        string nLogConfigFile = null);
 }

@@ -9,7 +9,9 @@ namespace UiPath.Studio.AssemblyCompilerHost.Utilities
 
         internal PortableDirectoryInfoFactory(IDirectoryInfoFactory directoryInfo) => _directoryInfo = directoryInfo;
 
-        public DirectoryInfoBase FromDirectoryName(string directoryName) =>
-            _directoryInfo.FromDirectoryName(directoryName?.FixPathSeparators());
+        public IDirectoryInfo New(string directoryName) =>
+            _directoryInfo.New(directoryName?.FixPathSeparators());
+        public IDirectoryInfo Wrap(DirectoryInfo directoryInfo) => _directoryInfo.Wrap(directoryInfo);
+        public IFileSystem FileSystem => _directoryInfo.FileSystem;
     }
 }

@@ -8,6 +8,6 @@ namespace UiPath.Studio.AssemblyCompilerHost.Utilities
         internal PortableDirectoryWrapper(IFileSystem fileSystem) : base(fileSystem) { }
 
         public override bool Exists(string path) => base.Exists(path?.FixPathSeparators());
-        public override DirectoryInfoBase CreateDirectory(string path) => base.CreateDirectory(path?.FixPathSeparators());
+        public override IDirectoryInfo CreateDirectory(string path) => base.CreateDirectory(path?.FixPathSeparators());
     }
 }

@@ -9,7 +9,9 @@ namespace UiPath.Studio.AssemblyCompilerHost.Utilities
 
         internal PortableFileInfoFactory(IFileInfoFactory fileInfo) => _fileInfo = fileInfo;
 
-        public FileInfoBase FromFileName(string fileName) => 
-            _fileInfo.FromFileName(fileName?.FixPathSeparators());
+        public IFileInfo New(string fileName) => 
+            _fileInfo.New(fileName?.FixPathSeparators());
+        public IFileInfo Wrap(FileInfo fileInfo) => _fileInfo.Wrap(fileInfo);
+        public IFileSystem FileSystem => _fileInfo.FileSystem;
     }
 }

@@ -11,15 +11,18 @@ namespace UiPath.Studio.AssemblyCompilerHost.Utilities
 
         internal PortableFileStreamFactory(IFileStreamFactory fileStream) => _fileStream = fileStream;
 
-        public Stream Create(string path, FileMode mode) => _fileStream.Create(path?.FixPathSeparators(), mode);
-        public Stream Create(string path, FileMode mode, FileAccess access) => _fileStream.Create(path?.FixPathSeparators(), mode, access);
-        public Stream Create(string path, FileMode mode, FileAccess access, FileShare share) => _fileStream.Create(path?.FixPathSeparators(), mode, access, share);
-        public Stream Create(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize) => _fileStream.Create(path?.FixPathSeparators(), mode, access, share, bufferSize);
-        public Stream Create(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize, FileOptions options) => _fileStream.Create(path?.FixPathSeparators(), mode, access, share, bufferSize, options);
-        public Stream Create(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize, bool useAsync) => _fileStream.Create(path?.FixPathSeparators(), mode, access, share, bufferSize, useAsync);
-        public Stream Create(SafeFileHandle handle, FileAccess access) => _fileStream.Create(handle, access);
-        public Stream Create(SafeFileHandle handle, FileAccess access, int bufferSize) => _fileStream.Create(handle, access, bufferSize);
-        public Stream Create(SafeFileHandle handle, FileAccess access, int bufferSize, bool isAsync) => _fileStream.Create(handle, access, bufferSize, isAsync);
+        public FileSystemStream New(string path, FileMode mode) => _fileStream.New(path?.FixPathSeparators(), mode);
+        public FileSystemStream New(string path, FileMode mode, FileAccess access) => _fileStream.New(path?.FixPathSeparators(), mode, access);
+        public FileSystemStream New(string path, FileMode mode, FileAccess access, FileShare share) => _fileStream.New(path?.FixPathSeparators(), mode, access, share);
+        public FileSystemStream New(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize) => _fileStream.New(path?.FixPathSeparators(), mode, access, share, bufferSize);
+        public FileSystemStream New(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize, FileOptions options) => _fileStream.New(path?.FixPathSeparators(), mode, access, share, bufferSize, options);
+        public FileSystemStream New(string path, FileMode mode, FileAccess access, FileShare share, int bufferSize, bool useAsync) => _fileStream.New(path?.FixPathSeparators(), mode, access, share, bufferSize, useAsync);
+        public FileSystemStream New(SafeFileHandle handle, FileAccess access) => _fileStream.New(handle, access);
+        public FileSystemStream New(SafeFileHandle handle, FileAccess access, int bufferSize) => _fileStream.New(handle, access, bufferSize);
+        public FileSystemStream New(SafeFileHandle handle, FileAccess access, int bufferSize, bool isAsync) => _fileStream.New(handle, access, bufferSize, isAsync);
+        public FileSystemStream New(string path, FileStreamOptions options) => _fileStream.New(path?.FixPathSeparators(), options);
+        public FileSystemStream Wrap(FileStream fileStream) => _fileStream.Wrap(fileStream);
+        public IFileSystem FileSystem => _fileStream.FileSystem;
 
     }
 }

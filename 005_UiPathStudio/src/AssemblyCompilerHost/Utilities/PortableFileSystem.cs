@@ -14,20 +14,24 @@ namespace UiPath.Studio.AssemblyCompilerHost.Utilities
 
         public PortableFileSystem(IFileSystem fileSystem) => _fileSystem = fileSystem;
 
-        public FileBase File => _file ??= new(_fileSystem);
+        public IFile File => _file ??= new(_fileSystem);
 
-        public DirectoryBase Directory => _directory ??= new(_fileSystem);
+        public IDirectory Directory => _directory ??= new(_fileSystem);
 
         public IFileInfoFactory FileInfo => _fileInfo ??= new(_fileSystem.FileInfo);
 
         public IFileStreamFactory FileStream => _fileStream ??= new(_fileSystem.FileStream);
 
-        public PathBase Path => _path ??= new(_fileSystem);
+        public IPath Path => _path ??= new(_fileSystem);
 
         public IDirectoryInfoFactory DirectoryInfo => _directoryInfo ??= new(_fileSystem.DirectoryInfo);
 
         public IDriveInfoFactory DriveInfo => _fileSystem.DriveInfo;
 
         public IFileSystemWatcherFactory FileSystemWatcher => _fileSystem.FileSystemWatcher;
+
+        public IFileVersionInfoFactory FileVersionInfo => _fileSystem.FileVersionInfo;
+
+        public IRandomAccess RandomAccess => _fileSystem.RandomAccess;
     }
 }

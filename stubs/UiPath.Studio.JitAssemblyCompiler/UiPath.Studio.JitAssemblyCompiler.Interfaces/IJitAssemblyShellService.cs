@@ -1,0 +1,6 @@
+// Stand-in for the generated-assemblies engine's shell services (UiPath.Studio.JitAssemblyCompiler.Interfaces): the host only registers it, no job calls it.
+namespace UiPath.Studio.JitAssemblyCompiler.Interfaces;
+
+public interface IJitAssemblyShellService
+{
+}
