@@ -8,13 +8,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UiPath.Ipc;
 
-if (args.Length != 2)
+if (args.Length < 2)
 {
-    Console.Error.WriteLine("usage: IpcClient <service executable or .dll> <calls.json>");
+    Console.Error.WriteLine("usage: IpcClient <calls.json> <service executable, .dll or start command> [its arguments...]");
     return 2;
 }
 
-var plan = JObject.Parse(File.ReadAllText(args[1]));
+var plan = JObject.Parse(File.ReadAllText(args[0]));
 var timeout = TimeSpan.FromSeconds(plan.Value<double?>("timeoutSeconds") ?? 120);
 var callbackReplies = plan["callbacks"] as JObject ?? new JObject();
 var endpoint = "IpcClient-" + Guid.NewGuid().ToString("N");
@@ -28,11 +28,9 @@ void Print(JObject line)
         Console.WriteLine(line.ToString(Formatting.None));
 }
 
-var serviceArgs = new[] { "--endpoint", endpoint }.Concat((plan["arguments"] as JArray ?? []).Values<string>());
-var portable = args[0].EndsWith(".dll", StringComparison.OrdinalIgnoreCase);
-var startInfo = new ProcessStartInfo(portable ? "dotnet" : args[0]) { UseShellExecute = false, RedirectStandardOutput = true };
-if (portable)
-    startInfo.ArgumentList.Add(args[0]);
+var portable = args[1].EndsWith(".dll", StringComparison.OrdinalIgnoreCase);
+var startInfo = new ProcessStartInfo(portable ? "dotnet" : args[1]) { UseShellExecute = false, RedirectStandardOutput = true };
+var serviceArgs = args.Skip(portable ? 1 : 2).Concat(["--endpoint", endpoint]).Concat((plan["arguments"] as JArray ?? []).Values<string>());
 foreach (var arg in serviceArgs)
     startInfo.ArgumentList.Add(arg);
 using var service = Process.Start(startInfo)!;

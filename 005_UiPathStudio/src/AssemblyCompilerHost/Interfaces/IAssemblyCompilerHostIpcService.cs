@@ -5,5 +5,5 @@ namespace UiPath.Studio.AssemblyCompilerHost.Interfaces;
 
 public interface IAssemblyCompilerHostIpcService : IIpcHandshake
 {
-    Task<IEnumerable<string>> StartServicesRepair(AssemblyCompilerHostServerInitArgs args);
+    Task<IEnumerable<string>> StartServicesRepair(AssemblyCompilerHostServerInitArgs args, CancellationToken ct = default);
 }

@@ -7,6 +7,7 @@ public interface IProjectAssemblyRepairService
     Task<IEnumerable<string>> StartServicesRepair(
         IWorkflowProject project,
         IEnumerable<string> referencedAssemblies,
-        IProgress<string> progress
+        IProgress<string> progress,
+        CancellationToken ct = default
     );
 }

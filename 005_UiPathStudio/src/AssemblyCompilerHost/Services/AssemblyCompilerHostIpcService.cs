@@ -65,18 +65,19 @@ public sealed class AssemblyCompilerHostIpcService : IAssemblyCompilerHostIpcSer
         return Task.FromResult(true);
     }
 
-    public async Task<IEnumerable<string>> StartServicesRepair(AssemblyCompilerHostServerInitArgs args)
+    public async Task<IEnumerable<string>> StartServicesRepair(AssemblyCompilerHostServerInitArgs args, CancellationToken ct = default)
     {
         var model = GetDetachedProjectModel(args.ProjectPath, args.Assemblies, args.Packages);
-        return await StartServicesRepair(model.InternalProject, model.ReferencedAssemblies, this);
+        return await StartServicesRepair(model.InternalProject, model.ReferencedAssemblies, this, ct);
     }
 
     public async Task<IEnumerable<string>> StartServicesRepair(IWorkflowProject project,
                                                                IEnumerable<string> referencedAssemblies,
-                                                               IProgress<string> progress)
+                                                               IProgress<string> progress,
+                                                               CancellationToken ct = default)
     {
         _packagerAssemblyResolver.Initialize(referencedAssemblies);
-        var generatedAssemblies = await _generatedAssembliesRepairService.RepairAllAssemblies(project ,progress);
+        var generatedAssemblies = await _generatedAssembliesRepairService.RepairAllAssemblies(project ,progress, ct);
         return generatedAssemblies;
     }
 

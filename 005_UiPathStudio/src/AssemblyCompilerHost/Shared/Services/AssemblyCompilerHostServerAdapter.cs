@@ -51,7 +51,7 @@ public sealed class AssemblyCompilerHostServerAdapter : IAssemblyCompilerHostAda
         AssemblyCompilerHostServerInitArgs initArgs, IAssemblyCompilerHostServiceCallArgs callArgs)
     {
         _onProgressChanged = callArgs.OnProgressChanged;
-        return await _server.StartServicesRepair(initArgs);
+        return await _server.StartServicesRepair(initArgs, callArgs.CancellationToken);
     }
 
     public async void HandleProcessTerminated()
