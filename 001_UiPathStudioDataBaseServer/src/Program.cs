@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using UiPath.Studio.App;
 using UiPath.Studio.Ipc.Shared;
 using CommandLine;
-using UiPath.Studio.ActivitiesMetadata;
 using UiPath.Studio.App.Logging;
 using UiPath.Studio.DataBaseServer.Services;
 using UiPath.Studio.DataBaseServer.Shared.Models;

@@ -12,7 +12,6 @@ using UiPath.Studio.Activities.Api.Expressions;
 using UiPath.Studio.App;
 using UiPath.Studio.App.Processes;
 using UiPath.Studio.App.ServiceLocator;
-using UiPath.Studio.App.Utils;
 using UiPath.Studio.App.Wrappers;
 using UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
 using UiPath.Studio.DataBaseServer.DataAccess.Services;
@@ -24,13 +23,11 @@ using UiPath.Studio.DataBaseServer.Services.Workflow.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Services;
 using UiPath.Studio.DataBaseServer.Shared.Services.Interfaces;
-using UiPath.Studio.DataBaseServer.Shared.Services.Workflow.Interfaces;
 using UiPath.Studio.JitAssemblyCompiler.GlobalVariables;
 using UiPath.Studio.Shared.Interfaces;
 using UiPath.Studio.Shared.Services;
 using UiPath.Studio.Shared.Services.Interfaces;
 using UiPath.Studio.Workflow.CodeAnalysis.Expressions;
-using UiPath.Studio.Workflow.Contracts;
 using UiPath.Studio.Workflow.Shared.ActivitiesMetadata;
 using UiPath.Studio.Workflow.Shared.PackageBindings;
 using JobRunner = UiPath.Studio.DataBaseServer.Services.JobRunner;
@@ -45,9 +42,9 @@ namespace UiPath.Studio.DataBaseServer
         {
             serviceLocator.RegisterType<IDataBaseIpcService, DataBaseIpcService>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IIpcServer, DataBaseIpcServer>(RegistrationType.Singleton);
-            serviceLocator.RegisterType<IDataBaseIpcResponseService, DataBaseIpcResponseService>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<IDataBaseIpcResponseService, DataBaseIpcResponseService>(RegistrationType.AlwaysNewInstance);
             serviceLocator.RegisterType<IDbService, DbService>();
-            serviceLocator.RegisterType<IDbServiceContext, DbServiceContext>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<IDbServiceContext, DbServiceContext>(RegistrationType.AlwaysNewInstance);
             serviceLocator.RegisterType<IJobRunner, JobRunner>();
             serviceLocator.RegisterType<System.IO.Abstractions.IFileSystem, System.IO.Abstractions.FileSystem>();
             serviceLocator.RegisterType<IFileService, FileService>();
@@ -57,11 +54,12 @@ namespace UiPath.Studio.DataBaseServer
             serviceLocator.RegisterType<ITimer, TimerWrapper>();
             serviceLocator.RegisterType<IProcessService, ProcessService>();
             serviceLocator.RegisterType<IProcess, ProcessWrapper>(RegistrationType.Singleton);
-            serviceLocator.RegisterType<ICoreIpcMessage<HandshakeArgs>, CoreIpcMessageWrapper<HandshakeArgs>>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<ICoreIpcMessage<HandshakeArgs>, CoreIpcMessageWrapper<HandshakeArgs>>(RegistrationType.AlwaysNewInstance);
 
             serviceLocator.RegisterType<IDbWorkflowService, LiteDbWorkflowService>();
             serviceLocator.RegisterType<IFileLoader, FileLoader>();
             serviceLocator.RegisterType<IDbParser, DbWorkflowParser>();
+            serviceLocator.RegisterType<UiPath.Studio.ObjectBrowser.Core.Interfaces.IActivityObjectInspector, ActivityObjectInspector>();
             serviceLocator.RegisterType<IDbRecordFactory, DataBaseRecordFactory>();
             serviceLocator.RegisterType<IEditDbPathService, IDbPathService, LiteDbPathService>();
             serviceLocator.RegisterType<IWorkflowModelWalker, WorkflowModelWalker>(RegistrationType.Singleton);

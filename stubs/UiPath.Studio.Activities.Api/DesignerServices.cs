@@ -80,7 +80,10 @@ namespace UiPath.Studio.Activities.Api.ExpressionEditor
 
 namespace UiPath.Studio.Activities.Api.Expressions
 {
-    public interface IExpressionService { }
+    public interface IExpressionService
+    {
+        IReadOnlyList<Token> GetIdentifierAndLiteralList(string expression, string expressionLanguage);
+    }
 }
 
 namespace UiPath.Studio.Activities.Api.FileService

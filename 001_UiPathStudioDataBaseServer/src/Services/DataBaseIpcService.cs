@@ -109,6 +109,7 @@ namespace UiPath.Studio.DataBaseServer.Services
             {
                 using (dispose)
                 {
+                    if (beforeJobDispose != null) dispose.CancellationTokenSource.Cancel();
                     beforeJobDispose?.Invoke(dispose);
                 }
                 
@@ -149,6 +150,7 @@ namespace UiPath.Studio.DataBaseServer.Services
             }
             catch
             {
+                context.CancellationTokenSource.Cancel();
                 _sink.NotifyJobCanceled(context);
                 _activeJobs.TryRemove(context.Id, out _);
                 throw;

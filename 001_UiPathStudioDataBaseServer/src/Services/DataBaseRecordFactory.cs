@@ -67,6 +67,14 @@ internal sealed class DataBaseRecordFactory(IDbPathService dbPathService) : IDbR
         return record;
     }
 
+    public FileHashDbRecord CreateFileHashRecord(FileHashResult result)
+    {
+        var record = new FileHashDbRecord();
+        record.CopyFrom(result);
+        record.FileName = dbPathService.GetFileId(result.FileName);
+        return record;
+    }
+
     public IReadOnlyCollection<FileReferenceDbRecord> CreateFileReferenceDbRecords(ParseJobResult parseJobResult)
     {
         var fileReferences = parseJobResult.WalkerResult?.FileReferences;

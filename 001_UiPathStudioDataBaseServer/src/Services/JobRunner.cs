@@ -52,6 +52,7 @@ public sealed class JobRunner : IJobRunner, IDisposable
 
     public void StartParseJob(DataBaseParseArgs parseArgs, IJobContext context)
     {
+        context.UpdateRequiredType = UpdateRequiredType.Parse;
         StartActionAfterInit(() =>
         {
             StartDetectChangesJob(context, parseArgs, () =>

@@ -5,7 +5,6 @@ using UiPath.Shared.Extensions;
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.App.Dispose;
 using UiPath.Studio.Contracts;
-using UiPath.Studio.Contracts.ProjectBase;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
 using UiPath.Studio.Shared.Utilities;
 

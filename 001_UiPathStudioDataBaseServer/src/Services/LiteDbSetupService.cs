@@ -3,14 +3,12 @@ using System.IO.Abstractions;
 using System.Text;
 
 using UiPath.Shared;
-using UiPath.Shared.EnumerableExtensions;
 using UiPath.Studio.DataBaseServer.DataAccess;
 using UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
 using UiPath.Studio.DataBaseServer.DataAccess.Models;
 using UiPath.Studio.DataBaseServer.DataAccess.Models.Database;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
-using UiPath.Studio.EntryPoint.Types.DataBaseServer;
 using UiPath.Studio.Shared.Services.Interfaces;
 using UiPath.Studio.Shared.Utilities;
 

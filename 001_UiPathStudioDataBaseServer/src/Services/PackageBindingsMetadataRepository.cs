@@ -7,7 +7,6 @@ using UiPath.Studio.Workflow.Shared.PackageBindings;
 using UiPath.StudioWeb.StudioCommon.Bindings;
 using UiPath.StudioWeb.StudioCommon.Bindings.Json;
 
-using TaskExtensions = UiPath.Shared.Extensions.TaskExtensions;
 
 namespace UiPath.Studio.DataBaseServer.Services
 {

@@ -34,6 +34,7 @@ public interface IActivityModel : IVariableContainer
     IReadOnlyCollection<IActivityModel> Children { get; }
     IActivityModel Parent { get; }
     IActivityContext Context { get; }
+    IReadOnlyCollection<IPropertyModel> InternalProperties => [];
     string ToolboxName => null;
     bool SupportsSyncObjects => false;
     bool SupportsObjectReferences => false;
@@ -45,6 +46,7 @@ public interface IActivityContext
 {
     IReadOnlyCollection<IVariableModel> Variables { get; }
     IReadOnlyCollection<IArgumentModel> WorkflowArguments { get; }
+    IReadOnlyCollection<IArgumentModel> DelegateArguments => [];
     IProjectSummary Project { get; }
 }
 

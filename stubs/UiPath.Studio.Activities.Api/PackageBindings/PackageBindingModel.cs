@@ -9,9 +9,9 @@ public sealed class PackageBindingModel
 
     public string BindingType { get; set; }
 
-    public List<PackageBindingProperty> Properties { get; set; } = new();
+    public IList<PackageBindingProperty> Properties { get; set; } = new List<PackageBindingProperty>();
 
-    public List<PackageBindingProperty> MetadataV2 { get; set; } = new();
+    public IList<PackageBindingProperty> MetadataV2 { get; set; } = new List<PackageBindingProperty>();
 
     public PackageBindingProperty Key { get; set; }
 

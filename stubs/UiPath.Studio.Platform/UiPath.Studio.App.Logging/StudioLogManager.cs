@@ -21,6 +21,6 @@ public static class StudioLogManager
             : logFile;
         var config = new LoggingConfiguration();
         config.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Fatal, new FileTarget("file") { FileName = path, Layout = Layout });
-        LogManager.Configuration = config;
+        NLog.LogManager.Configuration = config;
     }
 }

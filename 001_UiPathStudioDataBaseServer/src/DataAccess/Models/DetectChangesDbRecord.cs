@@ -1,6 +1,5 @@
 using UiPath.Studio.Contracts;
 using UiPath.Studio.DataBaseServer.Models.Jobs;
-using UiPath.Studio.DataBaseServer.Shared.Models.Jobs;
 
 namespace UiPath.Studio.DataBaseServer.DataAccess.Models;
 

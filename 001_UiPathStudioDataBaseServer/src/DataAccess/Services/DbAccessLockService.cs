@@ -1,6 +1,5 @@
 using UiPath.Studio.App.Processes;
 using UiPath.Studio.Contracts.Wrappers;
-using UiPath.Studio.DataBaseServer.Exceptions;
 using UiPath.Studio.DataBaseServer.LocalizationResources;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Exceptions;

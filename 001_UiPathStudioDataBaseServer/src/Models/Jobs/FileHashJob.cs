@@ -7,6 +7,7 @@ using UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
 using UiPath.Studio.DataBaseServer.DataAccess.Models;
 using UiPath.Studio.DataBaseServer.Models.Jobs.Interfaces;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
+using UiPath.Studio.DataBaseServer.Services.Workflow;
 using UiPath.WorkflowProcessor.Common.Services.Interfaces;
 
 namespace UiPath.Studio.DataBaseServer.Models.Jobs;

@@ -7,6 +7,7 @@ using UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
 using UiPath.Studio.DataBaseServer.DataAccess.Models;
 using UiPath.Studio.DataBaseServer.Models.Jobs.Interfaces;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
+using UiPath.Studio.DataBaseServer.Services.Workflow;
 using UiPath.WorkflowProcessor.Common.Services.Interfaces;
 
 namespace UiPath.Studio.DataBaseServer.Models.Jobs;
@@ -49,7 +50,7 @@ public class FileHashJobBase<TResult, TRecord> : JobBase, IFileHashJobBase<TResu
             try
             {
                 var existing = getRecord(_dbPathService.GetFileId(file));
-                var fileLastWriteTimeUtc = _fileSystem.FileInfo.FromFileName(file).LastWriteTimeUtc.Ticks;
+                var fileLastWriteTimeUtc = _fileSystem.FileInfo.New(file).LastWriteTimeUtc.Ticks;
                 IReadOnlyCollection<byte> hash;
                 if (existing is not null)
                 {

@@ -5,6 +5,7 @@ using System.Linq;
 
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Contracts;
+using UiPath.Studio.DataBaseServer.DataAccess;
 using UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
 using UiPath.Studio.DataBaseServer.DataAccess.Models;
 using UiPath.Studio.DataBaseServer.DataAccess.Models.Database;

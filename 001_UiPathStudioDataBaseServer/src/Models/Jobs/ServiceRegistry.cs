@@ -3,6 +3,7 @@ using UiPath.Studio.Contracts;
 using UiPath.Studio.DataBaseServer.Models.Jobs.Interfaces;
 using UiPath.Studio.DataBaseServer.Services;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
+using UiPath.Studio.DataBaseServer.Services.Workflow;
 using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
 using UiPath.Studio.DataBaseServer.Shared.Services.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Utilities;

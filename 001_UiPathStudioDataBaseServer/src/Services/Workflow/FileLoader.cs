@@ -6,6 +6,7 @@ using System.Runtime.Loader;
 using UiPath.Studio.App.Assemblies;
 using UiPath.Studio.DataBaseServer.LocalizationResources;
 using UiPath.Studio.DataBaseServer.Services.Workflow.Interfaces;
+using UiPath.Studio.DataBaseServer.Models;
 using UiPath.Studio.DataBaseServer.Shared.Parser;
 using UiPath.Studio.Workflow.Shared.AssemblyHandling;
 using UiPath.WorkflowProcessor.Common;

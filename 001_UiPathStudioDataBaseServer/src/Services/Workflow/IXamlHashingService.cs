@@ -9,5 +9,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
     public interface IXamlHashingService : IDisposable
     {
         byte[] ComputeHash(FileInfoBase fileName);
+
+        byte[] ComputeHash(string fileName);
     }
 }

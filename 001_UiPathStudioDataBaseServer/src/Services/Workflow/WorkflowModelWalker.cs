@@ -1,11 +1,9 @@
 using System.Diagnostics;
 using UiPath.Shared.Workflow;
 using UiPath.Studio.Activities.Api.Expressions;
-using UiPath.Studio.Analyzer.Interfaces;
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Contracts;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
-using UiPath.Studio.DataBaseServer.Services.New;
 using UiPath.Studio.DataBaseServer.Services.Workflow.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Extensions;
 using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
@@ -13,7 +11,6 @@ using UiPath.Studio.DataBaseServer.Shared.Models.Workflow.Activity.Interfaces;
 using UiPath.Studio.JitAssemblyCompiler.GlobalVariables;
 using UiPath.Studio.Platform.Contracts;
 using UiPath.Studio.Plugin.Workflow.WorkflowHandling.Models;
-using UiPath.Workflow.ExpressionServices;
 using UiPath.Project;
 using UiPath.Studio.DataBaseServer.Shared;
 

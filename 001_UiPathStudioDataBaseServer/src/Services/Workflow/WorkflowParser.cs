@@ -18,125 +18,55 @@ using Microsoft.CSharp.RuntimeBinder;
 using ReflectionMagic;
 using UiPath.Shared;
 using UiPath.Shared.Extensions;
-using UiPath.Shared.Utils;
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.DataBaseServer.Models;
 using UiPath.Studio.DataBaseServer.Services.Interfaces;
 using UiPath.Studio.DataBaseServer.Services.Workflow.Interfaces;
 using UiPath.Studio.DataBaseServer.Services.Workflow.Parser;
 using UiPath.Studio.DataBaseServer.Shared.Models.Workflow;
-using UiPath.Studio.ObjectBrowser.Services;
-using UiPath.Studio.Plugin.Workflow.Models.Parsing;
+using UiPath.Studio.DataBaseServer.Shared.Parser;
 using UiPath.Studio.Plugin.Workflow.Utilities;
 using UiPath.Studio.Shared.Utilities;
-using UiPath.Studio.Utilities;
-using UiPath.Studio.Workflow.Utilities;
 using System.IO.Abstractions;
 using ActivityContext = UiPath.Studio.DataBaseServer.Shared.Models.Workflow.ActivityContext;
 
 
 namespace UiPath.Studio.DataBaseServer.Services.Workflow
 {
-    internal class WorkflowParser : IParser
+    internal class WorkflowParser
     {
         private readonly ArgumentsParser _argumentsParser = new ArgumentsParser();
         private static readonly Type SwitchType = typeof(Switch<>);
-        private readonly IFileSystem _fileSystem;
-        private readonly IFileLoader _fileLoader;
         private const string BodyPropertyActivityName = "Body";
         private static readonly Type ExpandableObjectConverterType = typeof(ExpandableObjectConverter);
-        private readonly Lazy<IObjectBrowserWorkflowService> _objectBrowserWorkflowService;
+        private readonly IWorkflowParserIdBehavior _idBehavior;
 
-        public WorkflowParser(IFileSystem fileSystem, IFileLoader fileLoader, IObjectBrowserWorkflowServiceFactory objectBrowserWorkflowServiceFactory)
+        protected WorkflowParser(IWorkflowParserIdBehavior idBehavior)
         {
-            _fileSystem = fileSystem;
-            _fileLoader = fileLoader;
-            _objectBrowserWorkflowService =
-                new Lazy<IObjectBrowserWorkflowService>(() => objectBrowserWorkflowServiceFactory.Create());
+            _idBehavior = idBehavior;
         }
 
-        public WorkflowModel Parse(string fileName, CancellationToken cancellationToken)
+        /// <summary>
+        /// The model of a loaded workflow before its activities are parsed: its arguments and imported
+        /// namespaces.
+        /// </summary>
+        protected WorkflowModel InitializeModel(DynamicActivity activityModel)
         {
-            var activityModel = _fileLoader.LoadFile(fileName);
-
-            var parsedWorkflow = new WorkflowModel
-            {
-                DisplayName = _fileSystem.Path.GetFileNameWithoutExtension(fileName),
-                RelativePath = fileName
-            };
+            var parsedWorkflow = new WorkflowModel();
             parsedWorkflow.Arguments = _argumentsParser.GetWorkflowArguments(activityModel);
 
             parsedWorkflow.ImportedNamespaces = TextExpression.GetNamespacesForImplementation(activityModel)
                 .ToList();
-
-            // A workflow without an implementation keeps only its name, arguments and namespaces.
-            // Root stays unset.
-            if (activityModel.Implementation == null)
-                return parsedWorkflow;
-            try
-            {
-                // Metadata caching may fail on invalid activities. The failure is ignored so
-                // Resolve can still run and the tree can be built with whatever errors it reports.
-                WorkflowInspectionServices.CacheMetadata(activityModel);
-            }
-            catch (Exception)
-            {
-                // ignored, lets go ahead and produce the node error tree
-            }
-
-            Activity root = null;
-            try
-            {
-                // Resolve turns the loaded definition into a runnable activity tree. XAML writer
-                // failures get the file-load message with their text; any other failure gets the
-                // generic parser message. Both keep the original exception as the inner exception.
-                root = WorkflowInspectionServices.Resolve(activityModel, "1.1");
-            }
-            catch (XamlObjectWriterException objectWriterException)
-            {
-                throw new ParseException(
-                    string.Format(LocalizationResources.strings.FileLoadErrorWithReason, fileName,
-                        objectWriterException.Message?.ToString() ?? objectWriterException.ToString()),
-                    objectWriterException);
-            }
-            catch (Exception ex)
-            {
-                throw new ParseException(
-                    string.Format(LocalizationResources.strings.ParserGenericError, fileName, ex.ToString()), ex);
-            }
-
-            // A resolve that returns nothing counts as an empty file, not a parse success.
-            if (root == null)
-                throw new ParseException(string.Format(LocalizationResources.strings.ParserFileEmpty, fileName));
-            try
-            {
-                var context = new ActivityContext
-                {
-                    WorkflowArguments = parsedWorkflow.Arguments
-                };
-                // Maps each State and FlowNode to the model already built for it. Flowcharts and
-                // state machines can loop back to an earlier node or state, and this map makes
-                // each one parse once and lets later visits reuse the same model.
-                var visited = new Dictionary<object, object>();
-                cancellationToken.ThrowIfCancellationRequested();
-                // Parsing runs inside the metadata-store retry helper and blocks on it with Wait,
-                // so Parse stays synchronous. Any failure here, cancellation included, reaches the
-                // catch below and becomes a ParseException.
-                MetadataUtils.ExecuteWithMetadataStoreExceptionRetry(() =>
-                        parsedWorkflow.Root = ParseActivity(root, null, null, context, visited, cancellationToken))
-                    .Wait();
-                // The map is only needed during one parse, so it is cleared once the tree is
-                // complete.
-                visited.Clear();
-                Trace.WriteLine(string.Format(LocalizationResources.strings.ParsedSuccess, fileName));
-            }
-            catch (Exception e)
-            {
-                throw new ParseException(
-                    string.Format(LocalizationResources.strings.ParserGenericError, fileName, e.ToString()), e);
-            }
-
             return parsedWorkflow;
+        }
+
+        protected ActivityModel ParseActivity(Activity root, IActivityModel parentInfo, IWorkflowElement parentProperty,
+            IActivityContext context, WorkflowParseContext parseWorkflowContext)
+            => ParseActivity(root, parentInfo, parentProperty, context, parseWorkflowContext.Visited, parseWorkflowContext.CancellationToken);
+
+        /// <summary>Runs for each activity, after its own model is made and before its children are parsed.</summary>
+        protected virtual void ParseHook(Activity activity, ActivityModel model)
+        {
         }
 
         /// <summary>
@@ -269,9 +199,10 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
                 }
             }
 
-            // This runs before children are parsed. The object-browser data is on the model by the
+            // This runs before children are parsed. The hook's data is on the model by the
             // time recursion uses it as a parent.
-            ParseObjectReferences(activity, parsedRoot);
+            parsedRoot.Id = _idBehavior.GetElementId(activity);
+            ParseHook(activity, parsedRoot);
 
             if (childrenList != null && childrenList.Count > 0)
             {
@@ -798,38 +729,6 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             model.InternalArguments = childrenInternalArgumentList;
 
             return model;
-        }
-
-        private void ParseObjectReferences(Activity activity, ActivityModel model)
-        {
-            // Object-browser support is checked before anything else. If it is missing, the model
-            // keeps no object-reference data. The lazy service is created on first use.
-            if (!_objectBrowserWorkflowService.Value.HasActivitySupport())
-                return;
-
-            try
-            {
-                if (_objectBrowserWorkflowService.Value.HasObjectReferences(activity))
-                {
-                    model.SupportsObjectReferences = true;
-                    var objectReferences = _objectBrowserWorkflowService.Value.GetObjectReferences(activity);
-                    // Duplicate references are removed. A null or empty result leaves
-                    // ObjectReferences unset.
-                    if (objectReferences?.Length > 0)
-                        model.ObjectReferences = objectReferences.Distinct().ToList();
-
-                    model.SupportedObjectBrowserContent = _objectBrowserWorkflowService.Value.GetSupportedContent(activity);
-                    model.HasObjectBrowserContentValue = _objectBrowserWorkflowService.Value.HasContent(activity);
-
-                }
-            }
-            catch (Exception ex)
-            {
-                // Failures from the object-browser service are traced and not rethrown, so the
-                // activity is still parsed. Fields already set before the failure remain on the
-                // model.
-                ex.Trace();
-            }
         }
     }
 }

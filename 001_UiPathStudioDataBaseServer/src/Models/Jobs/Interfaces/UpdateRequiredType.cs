@@ -1,4 +1,4 @@
-namespace UiPath.Studio.DataBaseServer.Shared.Models.Base;
+namespace UiPath.Studio.DataBaseServer.Models.Jobs.Interfaces;
 
 /// <summary>What a query needs brought up to date before it runs.</summary>
 public enum UpdateRequiredType

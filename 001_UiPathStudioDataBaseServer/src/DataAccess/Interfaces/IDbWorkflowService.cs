@@ -1,0 +1,5 @@
+namespace UiPath.Studio.DataBaseServer.DataAccess.Interfaces;
+
+public interface IDbWorkflowService
+{
+}

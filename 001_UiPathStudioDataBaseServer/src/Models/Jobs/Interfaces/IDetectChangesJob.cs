@@ -1,0 +1,5 @@
+namespace UiPath.Studio.DataBaseServer.Models.Jobs.Interfaces;
+
+public interface IDetectChangesJob : IFileHashJobBase<DetectChangesResult>
+{
+}

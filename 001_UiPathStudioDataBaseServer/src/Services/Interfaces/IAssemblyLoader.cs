@@ -1,0 +1,8 @@
+using System.Reflection;
+
+namespace UiPath.Studio.DataBaseServer.Services.Interfaces;
+
+public interface IAssemblyLoader
+{
+    Assembly Load(string assemblyPath);
+}

@@ -1,0 +1,6 @@
+namespace UiPath.Studio.DataBaseServer.Services.Interfaces;
+
+public interface IDbVersionService
+{
+    string GetDbAssembliesVersion();
+}

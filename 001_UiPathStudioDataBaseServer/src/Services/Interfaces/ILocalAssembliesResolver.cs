@@ -1,0 +1,5 @@
+namespace UiPath.Studio.DataBaseServer.Services.Interfaces;
+
+public interface ILocalAssembliesResolver : IAssemblyLoader
+{
+}
