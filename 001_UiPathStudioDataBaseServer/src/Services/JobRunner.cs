@@ -214,7 +214,8 @@ public sealed class JobRunner : IJobRunner, IDisposable
         var args = new JobExecuteArgs<TResult>
         {
             CancellationToken = ct,
-            OnPartialResultAvailable = content => { context.CallbackService.SendPartialResult(context, content); }
+            OnPartialResultAvailable = content => { context.CallbackService.SendPartialResult(context, content); },
+            OnProgressChanged = progress => { context.CallbackService.SendProgress(context, progress); }
         };
         var task = CreateJobWithResults(job, args, ReadDbTaskFactory);
         task.ContinueWith(_ => ContinueWithJobCompleted(task, context), ct);
