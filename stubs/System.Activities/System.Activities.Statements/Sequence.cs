@@ -23,7 +23,6 @@ public sealed class Assign<T> : Activity
     public InArgument<T> Value { get; set; }
 }
 
-[ContentProperty("Text")]
 public sealed class WriteLine : Activity
 {
     public InArgument<string> Text { get; set; }
