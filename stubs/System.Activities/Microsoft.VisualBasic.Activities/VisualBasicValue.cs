@@ -31,7 +31,5 @@ public static class VisualBasic
 {
     private const string Settings = "VisualBasic.Settings";
 
-    public static object GetSettings(object target) => AttachedProperties.TryGet(target, Settings, out var value) ? value : null;
-
     public static void SetSettings(object target, object value) => AttachedProperties.Set(target, Settings, value);
 }

@@ -73,8 +73,6 @@ public class AssemblyReference
     public AssemblyName AssemblyName { get; set; }
 
     public static implicit operator AssemblyReference(AssemblyName assemblyName) => new() { AssemblyName = assemblyName };
-
-    public static implicit operator AssemblyReference(Assembly assembly) => new() { Assembly = assembly, AssemblyName = assembly.GetName() };
 }
 
 /// <summary>Reads an AssemblyReference from its assembly name, as XAML writes it.</summary>

@@ -29,18 +29,9 @@ public abstract class DelegateArgument
 
 public abstract class DelegateInArgument : DelegateArgument { }
 
-public abstract class DelegateOutArgument : DelegateArgument { }
-
 public sealed class DelegateInArgument<T> : DelegateInArgument
 {
     public DelegateInArgument() { }
     public DelegateInArgument(string name) => Name = name;
-    public override Type Type => typeof(T);
-}
-
-public sealed class DelegateOutArgument<T> : DelegateOutArgument
-{
-    public DelegateOutArgument() { }
-    public DelegateOutArgument(string name) => Name = name;
     public override Type Type => typeof(T);
 }

@@ -8,8 +8,6 @@ public abstract class Argument
 {
     /// <summary>The expression giving (In) or receiving (Out, InOut) the value.</summary>
     public ActivityWithResult Expression { get; set; }
-
-    public Type ArgumentType => GetType().IsGenericType ? GetType().GetGenericArguments()[0] : typeof(object);
 }
 
 public abstract class InArgument : Argument { }

@@ -37,15 +37,8 @@ namespace System.Windows.Threading
 {
     public enum DispatcherPriority
     {
-        Inactive = 0,
-        SystemIdle = 1,
         ApplicationIdle = 2,
-        ContextIdle = 3,
         Background = 4,
-        Input = 5,
-        Loaded = 6,
-        Render = 7,
-        DataBind = 8,
         Normal = 9,
         Send = 10
     }
@@ -55,19 +48,18 @@ namespace System.Windows.Threading
     {
         [ThreadStatic] private static Dispatcher _current;
 
-        private Dispatcher() => Thread = global::System.Threading.Thread.CurrentThread;
+        private Dispatcher() { }
 
         /// <summary>The dispatcher of the calling thread, made on first use.</summary>
         public static Dispatcher CurrentDispatcher => _current ??= new Dispatcher();
-
-        public global::System.Threading.Thread Thread { get; }
-
-        public bool HasShutdownStarted { get; private set; }
 
         public void Invoke(Action callback) => callback();
 
         public TResult Invoke<TResult>(Func<TResult> callback) => callback();
 
-        public void BeginInvokeShutdown(DispatcherPriority priority) => HasShutdownStarted = true;
+        /// <summary>There is no message loop to end.</summary>
+        public void BeginInvokeShutdown(DispatcherPriority priority)
+        {
+        }
     }
 }
