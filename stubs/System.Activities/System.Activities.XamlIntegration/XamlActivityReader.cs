@@ -196,7 +196,7 @@ internal sealed class XamlActivityReader
         public void ApplyAttribute(object instance, XAttribute attribute, XElement element)
         {
             var ns = attribute.Name.Namespace;
-            if (attribute.IsNamespaceDeclaration || ns == X || ns == Mc)
+            if (attribute.IsNamespaceDeclaration || ns == X || ns == Mc || ns == XNamespace.Xml)
                 return;
             var member = attribute.Name.LocalName;
             var dot = member.IndexOf('.');
