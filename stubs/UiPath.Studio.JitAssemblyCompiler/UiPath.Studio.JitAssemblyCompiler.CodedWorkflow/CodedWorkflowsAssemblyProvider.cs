@@ -36,7 +36,9 @@ public sealed class CodedWorkflowsAssemblyProvider : IAssemblyProvider
 
         var assemblyName = $"{project.Name}.CodedWorkflows";
         var trees = sources.Select(path => CSharpSyntaxTree.ParseText(_fileSystem.File.ReadAllText(path), path: path, cancellationToken: ct));
+        var frameworkDirectory = Path.GetDirectoryName(typeof(object).Assembly.Location);
         var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+            .Where(path => Path.GetDirectoryName(path) == frameworkDirectory)
             .Concat(project.ReferencedAssemblies.Where(_fileSystem.File.Exists))
             .Select(path => MetadataReference.CreateFromFile(path));
         var compilation = CSharpCompilation.Create(assemblyName, trees, references,

@@ -6,13 +6,13 @@ namespace UiPath.Studio.Workflow.Shared.Project.ProjectTypes;
 
 public sealed class DetachedProjectModel
 {
-    private string[] _additionalReferencedAssemblies = [];
-
     public DetachedProjectModel(IWorkflowProject project) => InternalProject = (WorkflowProject)project;
 
     public WorkflowProject InternalProject { get; }
 
-    public IEnumerable<string> ReferencedAssemblies => InternalProject.ReferencedAssemblies.Concat(_additionalReferencedAssemblies).Distinct();
+    public IEnumerable<string> ReferencedAssemblies => InternalProject.ReferencedAssemblies;
 
-    public void SetAdditionalReferencedAssemblies(string[] assemblies) => _additionalReferencedAssemblies = assemblies ?? [];
+    /// <summary>Adds assemblies the project references besides its own (those its packages hold).</summary>
+    public void SetAdditionalReferencedAssemblies(string[] assemblies)
+        => InternalProject.ReferencedAssemblies = InternalProject.ReferencedAssemblies.Concat(assemblies ?? []).Distinct().ToArray();
 }
