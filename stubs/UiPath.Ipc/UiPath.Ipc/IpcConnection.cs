@@ -21,6 +21,8 @@ public sealed class IpcConnection : IClient, IDisposable
     public static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings
     {
         TypeNameHandling = TypeNameHandling.Auto,
+        DateParseHandling = DateParseHandling.None,
+        MaxDepth = null,
     });
 
     private readonly Stream _stream;
@@ -139,7 +141,8 @@ public sealed class IpcConnection : IClient, IDisposable
             string line;
             while ((line = await _reader.ReadLineAsync()) != null)
             {
-                var message = JObject.Parse(line);
+                using var lineReader = new JsonTextReader(new StringReader(line)) { DateParseHandling = DateParseHandling.None, MaxDepth = null };
+                var message = JObject.Load(lineReader);
                 var id = message.Value<long>("id");
                 switch (message.Value<string>("k"))
                 {
