@@ -64,6 +64,19 @@ public sealed class AssemblyCompilerHostTests : IDisposable
         Assert.Contains("none.json", error.Message);
     }
 
+    // Off Windows the host reads files through the portable file system, which turns '\' into '/'.
+    [Fact]
+    public async Task HostReadsAProjectPathWrittenWithWindowsSeparators()
+    {
+        if (OperatingSystem.IsWindows())
+            return;
+        var host = await ConnectToHost();
+
+        var generated = await host.StartServicesRepair(Args(_project + "\\project.json"));
+
+        Assert.Equal([Path.Combine(_project, ".local", "GeneratedAssemblies", "Greeter.CodedWorkflows.dll")], generated);
+    }
+
     [Fact]
     public async Task ProxyRepairsTheProjectInAHostProcessItStarts()
     {

@@ -5,6 +5,7 @@ using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using UiPath.Project;
 using UiPath.Studio.JitAssemblyCompiler.AssemblyGeneration.Interfaces;
+using UiPath.Studio.Shared.Utilities;
 
 namespace UiPath.Studio.JitAssemblyCompiler.CodedWorkflow;
 
@@ -26,7 +27,7 @@ public sealed class CodedWorkflowsAssemblyProvider : IAssemblyProvider
     /// </summary>
     public Task<IEnumerable<string>> GenerateAssemblies(IWorkflowProject project, CancellationToken ct)
     {
-        var projectDirectory = _fileSystem.Path.GetDirectoryName(_fileSystem.Path.GetFullPath(project.FilePath));
+        var projectDirectory = _fileSystem.Path.GetDirectoryName(_fileSystem.Path.GetFullPath(project.FilePath.FixPathSeparators()));
         var sources = _fileSystem.Directory.EnumerateFiles(projectDirectory, "*.cs", SearchOption.AllDirectories)
             .Where(path => !_fileSystem.Path.GetRelativePath(projectDirectory, path).Split('/', '\\').Any(SkippedFolders.Contains))
             .OrderBy(path => path, StringComparer.Ordinal)
