@@ -9,7 +9,7 @@ public sealed class TimerWrapper : ITimer
 {
     private readonly Timer _timer = new() { AutoReset = true };
 
-    public TimerWrapper() => _timer.Elapsed += (s, e) => Tick?.Invoke(this, new TimerEventArgs(e.SignalTime));
+    public TimerWrapper() => _timer.Elapsed += (s, e) => Tick?.Invoke(this, new TimerEventArgs());
 
     public TimeSpan Interval
     {

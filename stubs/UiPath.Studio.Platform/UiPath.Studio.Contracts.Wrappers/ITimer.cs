@@ -11,7 +11,4 @@ public interface ITimer : IDisposable
 
 public sealed class TimerEventArgs : EventArgs
 {
-    public TimerEventArgs(DateTime signalTime) => SignalTime = signalTime;
-
-    public DateTime SignalTime { get; }
 }
