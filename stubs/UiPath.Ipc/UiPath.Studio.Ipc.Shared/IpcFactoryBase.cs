@@ -51,7 +51,8 @@ public abstract class IpcFactoryBase<TService, TCallback> : IDisposable
 
     /// <summary>
     /// Starts <paramref name="exeLocation"/> (an executable, or a .dll run with dotnet; none to join a running
-    /// service) on <paramref name="endpoint"/>, connects, and makes the handshake with this process's id.
+    /// service) on <paramref name="endpoint"/>, connects, and makes the handshake: with this process's id when
+    /// the factory owns the service, which then ends with this process.
     /// </summary>
     public async Task<TService> CreateProxy(string endpoint, string exeLocation, bool ownsServerInstance)
     {
@@ -78,7 +79,7 @@ public abstract class IpcFactoryBase<TService, TCallback> : IDisposable
         var proxy = _connection.CreateProxy<TService>();
         if (proxy is IIpcHandshake handshake)
         {
-            var args = new HandshakeArgs { ParentProcessId = Environment.ProcessId, ClientFriendlyName = _friendlyName };
+            var args = new HandshakeArgs { ParentProcessId = ownsServerInstance ? Environment.ProcessId : null, ClientFriendlyName = _friendlyName };
             await handshake.Handshake(new Message<HandshakeArgs>(args));
             await handshake.OnConnectionEstablished();
         }
