@@ -13,7 +13,7 @@ public sealed class AnalyzerExpressionService : IExpressionService
     {
         if (string.IsNullOrWhiteSpace(expression))
             return [];
-        var csharp = string.Equals(expressionLanguage, nameof(ExpressionLanguage.CSharp), StringComparison.OrdinalIgnoreCase);
+        var csharp = expressionLanguage is nameof(ExpressionLanguage.CSharp) or "C#";
         var tokens = csharp
             ? CS.SyntaxFactory.ParseTokens(expression).Select(t => (Token: (SyntaxToken)t, Kind: CsKind(t)))
             : VB.SyntaxFactory.ParseTokens(expression).Select(t => (Token: (SyntaxToken)t, Kind: VbKind(t)));

@@ -683,6 +683,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
         {
             var model = new PropertyModel
             {
+                Name = propertyDescriptor.Name,
                 DisplayName = propertyDescriptor.DisplayName,
                 Type = propertyDescriptor.PropertyType.AssemblyQualifiedName
             };

@@ -25,7 +25,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
         private const string Sap2010 = "http://schemas.microsoft.com/netfx/2010/xaml/activities/presentation";
         private const string IdRef = "WorkflowViewState.IdRef";
 
-        public byte[] ComputeHash(string fileName) => ComputeHash((FileInfoBase)new FileSystem().FileInfo.New(fileName));
+        public byte[] ComputeHash(string fileName) => ComputeHash((FileInfoBase)new FileSystem().FileInfo.New(fileName)) ?? [];
 
         public byte[] ComputeHash(FileInfoBase fileName)
         {

@@ -143,7 +143,8 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow.Parser
                 DisplayName = displayName,
                 Name = name,
                 Type = ParserUtils.GetUnderlyingTypeAssemblyQualifiedName(argumentType),
-                DefinedExpression = ParserUtils.GetExpression(argument?.Expression)
+                DefinedExpression = ParserUtils.GetExpression(argument?.Expression),
+                HasLiteralExpression = argument?.Expression is not null and not System.Activities.Expressions.ITextExpression
             };
 
             SetArgumentDirection(argumentType, newArgument);
