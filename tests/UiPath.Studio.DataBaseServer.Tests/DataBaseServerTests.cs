@@ -5,7 +5,9 @@ using UiPath.Studio.App.ServiceLocator;
 using UiPath.Studio.Contracts;
 using UiPath.Studio.DataBaseServer.Shared.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Models.Base;
+using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
+using UiPath.Studio.DataBaseServer.Shared.Models.Workflow;
 using UiPath.Studio.Ipc.Shared;
 
 namespace UiPath.Studio.DataBaseServer.Tests;
@@ -115,6 +117,141 @@ public sealed class DataBaseServerTests : IDisposable
         Assert.True(await server.ResumeDatabaseAccess());
         Assert.True(await query.WaitAsync(Timeout));
         await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+    }
+
+    [Fact]
+    public async Task ParseStoresEachWorkflowsModelAndTheFilesItInvokes()
+    {
+        var server = await StartAndInit();
+        var files = WriteProject();
+
+        Assert.True(await server.Parse(Guid.NewGuid(), new DataBaseParseArgs { Workflows = files }));
+        await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+
+        var models = await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = files });
+        var main = models.Single(m => m.FileName == files[0]).WorkflowModel.Unwrap<WorkflowModel>();
+        Assert.Equal(["in_Name"], main.Arguments.Select(a => a.DisplayName));
+        Assert.Equal("Main Sequence", main.Root.DisplayName);
+        Assert.Equal(["counter"], main.Root.Variables.Select(v => v.DisplayName));
+        Assert.Equal(["Set counter", "Greet"], main.Root.Children.Select(c => c.DisplayName));
+        var flow = (IFlowchartModel)models.Single(m => m.FileName == files[1]).WorkflowModel.Unwrap<WorkflowModel>().Root;
+        Assert.Equal(["Start", "Morning?", "Morning"], flow.Nodes.Select(n => n.DisplayName));
+        Assert.Equal("Morning", flow.StartNode.OutConnections.Single().Node.OutConnections.Single().Node.ChildActivity.DisplayName);
+        var references = await Query<QueryFileReferencesResult>(server, new QueryFileReferencesArgs { Workflows = files, ReferencedFileName = files[0] });
+        var reference = Assert.Single(Assert.Single(references).References);
+        Assert.Equal(("Caller.xaml", "Main.xaml", "Run Main"), (references[0].InvokerFileName, reference.ReferencedFileName, reference.Activity.DisplayName));
+    }
+
+    [Fact]
+    public async Task AWorkflowThatDoesNotLoadIsStoredWithItsParseError()
+    {
+        var server = await StartAndInit();
+        var broken = Write("Broken.xaml", Workflow("Broken", """<Sequence DisplayName="Broken"><NoSuchActivity /></Sequence>"""));
+
+        await server.Parse(Guid.NewGuid(), new DataBaseParseArgs { Workflows = [broken] });
+        await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+
+        var result = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [broken] }));
+        Assert.Null(result.WorkflowModel);
+        Assert.Contains("NoSuchActivity", result.Error);
+    }
+
+    [Fact]
+    public async Task AnUnchangedFileIsNotParsedAgainAndAChangedOneIs()
+    {
+        var server = await StartAndInit();
+        var main = WriteProject()[0];
+        await server.Parse(Guid.NewGuid(), new DataBaseParseArgs { Workflows = [main] });
+        await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+        var written = File.GetLastWriteTimeUtc(main);
+
+        File.WriteAllText(main, Workflow("Main", "<NoSuchActivity />"));
+        File.SetLastWriteTimeUtc(main, written);
+        var unchanged = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [main] }));
+        File.SetLastWriteTimeUtc(main, written.AddMinutes(1));
+        var changed = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [main] }));
+
+        Assert.Null(unchanged.Error);
+        Assert.Contains("NoSuchActivity", changed.Error);
+    }
+
+    [Fact]
+    public async Task SearchFindsVariablesAndArgumentsOfTheStoredModels()
+    {
+        var server = await StartAndInit();
+        var files = WriteProject();
+        var tags = new HashSet<string> { "Variable", "InArgument" };
+
+        var variable = await Query<SearchWorkflowContentResult>(server, new SearchWorflowContentArgs { Workflows = files, SearchString = "counter", SearchTags = tags });
+        var argument = await Query<SearchWorkflowContentResult>(server, new SearchWorflowContentArgs { Workflows = files, SearchString = "in_Name", SearchTags = tags });
+        var none = await Query<SearchWorkflowContentResult>(server, new SearchWorflowContentArgs { Workflows = files, SearchString = "zebra", SearchTags = tags });
+
+        var match = Assert.IsType<ActivityVariableMatch>(Assert.Single(variable.SelectMany(r => r.References)));
+        Assert.Equal(("counter", "Main Sequence"), (match.Name, match.Activity.DisplayName));
+        Assert.Equal("in_Name", Assert.IsType<WorkflowArgumentMatch>(Assert.Single(argument.SelectMany(r => r.References))).Name);
+        Assert.Empty(none.SelectMany(r => r.References));
+    }
+
+    private async Task<List<T>> Query<T>(IDataBaseIpcService server, DataBaseParseArgs args)
+    {
+        var jobId = Guid.NewGuid();
+        Assert.True(await server.Query(jobId, args));
+        Assert.Equal(jobId, await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted)));
+        return _callback.Results(jobId).Cast<T>().ToList();
+    }
+
+    // Main: a sequence with a variable, an assign and an argument; Flow: a flowchart; Caller: invokes Main.
+    private string[] WriteProject() =>
+    [
+        Write("Main.xaml", Workflow("Main", """
+            <Sequence DisplayName="Main Sequence" sap2010:WorkflowViewState.IdRef="Sequence_1">
+              <Sequence.Variables><Variable x:TypeArguments="x:Int32" Name="counter" /></Sequence.Variables>
+              <Assign DisplayName="Set counter" sap2010:WorkflowViewState.IdRef="Assign_1">
+                <Assign.To><OutArgument x:TypeArguments="x:Int32">[counter]</OutArgument></Assign.To>
+                <Assign.Value><InArgument x:TypeArguments="x:Int32">[counter + 1]</InArgument></Assign.Value>
+              </Assign>
+              <WriteLine DisplayName="Greet" Text="[in_Name]" sap2010:WorkflowViewState.IdRef="WriteLine_1" />
+            </Sequence>
+            """, """<x:Members><x:Property Name="in_Name" Type="InArgument(x:String)" /></x:Members>""")),
+        Write("Flow.xaml", Workflow("Flow", """
+            <Flowchart DisplayName="Decide" sap2010:WorkflowViewState.IdRef="Flowchart_1">
+              <Flowchart.StartNode><x:Reference>__ReferenceID0</x:Reference></Flowchart.StartNode>
+              <FlowStep x:Name="__ReferenceID0">
+                <WriteLine DisplayName="Start" Text="starting" />
+                <FlowStep.Next>
+                  <FlowDecision x:Name="__ReferenceID1" Condition="[DateTime.Now.Hour &lt; 12]" DisplayName="Morning?">
+                    <FlowDecision.True><FlowStep x:Name="__ReferenceID2"><WriteLine DisplayName="Morning" Text="good morning" /></FlowStep></FlowDecision.True>
+                  </FlowDecision>
+                </FlowStep.Next>
+              </FlowStep>
+              <x:Reference>__ReferenceID1</x:Reference>
+              <x:Reference>__ReferenceID2</x:Reference>
+            </Flowchart>
+            """)),
+        Write("Caller.xaml", Workflow("Caller", """
+            <Sequence DisplayName="Caller Sequence" sap2010:WorkflowViewState.IdRef="Sequence_2">
+              <ui:InvokeWorkflowFile DisplayName="Run Main" WorkflowFileName="Main.xaml" sap2010:WorkflowViewState.IdRef="InvokeWorkflowFile_1" />
+            </Sequence>
+            """)),
+    ];
+
+    private static string Workflow(string className, string body, string members = "") => $"""
+        <Activity mc:Ignorable="sap2010" x:Class="{className}"
+          xmlns="http://schemas.microsoft.com/netfx/2009/xaml/activities"
+          xmlns:mc="http://schemas.openxmlformats.org/markup-compatibility/2006"
+          xmlns:sap2010="http://schemas.microsoft.com/netfx/2010/xaml/activities/presentation"
+          xmlns:ui="clr-namespace:UiPath.Core.Activities;assembly=UiPath.System.Activities"
+          xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
+          {members}
+          {body}
+        </Activity>
+        """;
+
+    private string Write(string name, string text)
+    {
+        var path = Path.Combine(_project, name);
+        File.WriteAllText(path, text);
+        return path;
     }
 
     private async Task<IDataBaseIpcService> StartAndInit()
