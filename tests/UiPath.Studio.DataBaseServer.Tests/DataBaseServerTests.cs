@@ -14,7 +14,7 @@ namespace UiPath.Studio.DataBaseServer.Tests;
 
 // The server's jobs, served by its own registry on a pipe of the test's own, on a project folder made in a
 // temporary folder; the client side is the transport's proxy with a recording callback.
-public sealed class DataBaseServerTests : IDisposable
+public sealed partial class DataBaseServerTests : IDisposable
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
     private readonly string _project = Directory.CreateTempSubdirectory("database-server").FullName;

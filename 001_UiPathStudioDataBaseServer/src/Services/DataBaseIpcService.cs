@@ -148,11 +148,10 @@ namespace UiPath.Studio.DataBaseServer.Services
             {
                 jobFunc(context);
             }
-            catch
+            catch (Exception e)
             {
-                context.CancellationTokenSource.Cancel();
-                _sink.NotifyJobCanceled(context);
-                _activeJobs.TryRemove(context.Id, out _);
+                // Ends the job in its exception callback, which also removes and disposes it.
+                _sink.NotifyException(context, e);
                 throw;
             }
             

@@ -89,6 +89,8 @@ public sealed class JobRunner : IJobRunner, IDisposable
                 (jobContext, arg) => _jobFactory.QueryTriggerModelJobFactory(jobContext, arg))) return;
         if (TryStartQueryJob<QueryJsonRecordArgs, QueryJsonRecordResult>(queryArgs, context,
                 (jobContext, arg) => _jobFactory.QueryJsonRecordJobFactory(jobContext, arg))) return;
+        if (TryStartQueryJob<QueryFileHashArgs, QueryFileHashResult>(queryArgs, context,
+                (jobContext, arg) => _jobFactory.QueryFileHashJobFactory(jobContext, arg))) return;
 
         // I can't find a generic way to check if the Type is a TArgs without passing two types:
         throw new NotImplementedException("Parameter " + queryArgs?.GetType().Name + " is not supported");
@@ -207,6 +209,29 @@ public sealed class JobRunner : IJobRunner, IDisposable
         detectChangesTask.Start(ReadDbTaskFactory.Scheduler);
     }
 
+    private void StartFileHashJob(IJobContext context, DataBaseParseArgs parseArgs, Func<Task> continuation)
+    {
+        var job = _jobFactory.FileHashJobFactory(context, parseArgs.Workflows);
+        var ct = context.CancellationToken;
+        var args = new JobExecuteArgs<IReadOnlyCollection<FileHashResult>>
+        {
+            CancellationToken = ct,
+            OnPartialResultAvailable = results =>
+            {
+                var writeTask = CreateJob(_jobFactory.HashWriteJobFactory(context, results), new JobExecuteArgs { CancellationToken = ct }, WriteDbTaskFactory);
+                context.AddTask(nameof(IWriteFileHashJob), writeTask);
+                writeTask.Start(WriteDbTaskFactory.Scheduler);
+            }
+        };
+        var fileHashTask = CreateJobWithResults(job, args, HashTaskFactory);
+        fileHashTask.ContinueWith(context,
+            () => Task.WhenAll(context.GetTasks(nameof(IWriteFileHashJob))).ContinueWith(context, continuation, JobRunnerExtensions.GetWaitTaskKey<IWriteFileHashJob>(), ct),
+            JobRunnerExtensions.GetWaitTaskKey<IFileHashJob>(), ct);
+
+        context.AddTask(nameof(IFileHashJob), fileHashTask);
+        fileHashTask.Start(HashTaskFactory.Scheduler);
+    }
+
     private void StartQueryJob<TArgs, TResult>(IDbQueryJob<TResult> job, TArgs parseArgs, IJobContext context)
         where TArgs : DataBaseParseArgs
     {
@@ -229,6 +254,10 @@ public sealed class JobRunner : IJobRunner, IDisposable
         if (job.UpdateRequiredType == UpdateRequiredType.Parse)
         {
             StartDetectChangesJob(context, parseArgs, startTask);
+        }
+        else if (job.UpdateRequiredType == UpdateRequiredType.Hash)
+        {
+            StartFileHashJob(context, parseArgs, startTask);
         }
         else
         {

@@ -18,10 +18,10 @@ public sealed class VariableReference
 
     public List<IdentifierUsage> Usages { get; set; } = new();
 
-    /// <summary>The id of a variable: its declaring activity's id (or "workflow") and its name.</summary>
+    /// <summary>The id of a variable: its declaring activity's id (or "workflow") and its name; with no location, the end every id of that name shares.</summary>
     public static string GetId(LocationReference location, string name)
     {
-        var scope = (location as ActivityLocationReference)?.ActivityId?.ToString() ?? "workflow";
+        var scope = location == null ? "" : (location as ActivityLocationReference)?.ActivityId?.ToString() ?? "workflow";
         return $"{scope}/{name}";
     }
 }

@@ -19,7 +19,10 @@ public sealed class JobFactory : IJobFactory
         QueryActivityReferencesJob.Factory queryActivityReferencesJobFactory,
         QueryVariableReferencesJob.Factory queryVariableReferencesJobFactory,
         QueryPackageBindingReferencesJob.Factory queryPackageBindingReferencesJobFactory,
-        QueryJsonRecordJob.Factory queryJsonRecordJobFactory)
+        QueryJsonRecordJob.Factory queryJsonRecordJobFactory,
+        FileHashJob.Factory fileHashJobFactory,
+        HashWriteJob.Factory hashWriteJobFactory,
+        QueryFileHashJob.Factory queryFileHashJobFactory)
     {
         InitJobFactory = initJobFactory;
         ParseJobFactory = parseJobFactory;
@@ -37,6 +40,9 @@ public sealed class JobFactory : IJobFactory
         QueryActivityReferencesJobFactory = queryActivityReferencesJobFactory;
         QueryPackageBindingReferencesJobFactory = queryPackageBindingReferencesJobFactory;
         QueryJsonRecordJobFactory = queryJsonRecordJobFactory;
+        FileHashJobFactory = fileHashJobFactory;
+        HashWriteJobFactory = hashWriteJobFactory;
+        QueryFileHashJobFactory = queryFileHashJobFactory;
     }
 
     public DetectChangesJob.Factory DetectChangesJobFactory { get; }
@@ -55,4 +61,7 @@ public sealed class JobFactory : IJobFactory
     public QueryVariableReferencesJob.Factory QueryVariableReferencesJobFactory { get; }
     public QueryPackageBindingReferencesJob.Factory QueryPackageBindingReferencesJobFactory { get; }
     public QueryJsonRecordJob.Factory QueryJsonRecordJobFactory { get; }
+    public FileHashJob.Factory FileHashJobFactory { get; }
+    public HashWriteJob.Factory HashWriteJobFactory { get; }
+    public QueryFileHashJob.Factory QueryFileHashJobFactory { get; }
 }

@@ -42,7 +42,7 @@ namespace UiPath.Studio.DataBaseServer.Models.Jobs
             {
                 return r.Id.EndsWith(VariableReference.GetId(null, "GlobalVariables." + QueryArgs.VariableName));
             }
-            if (r.VariableType == UiPath.Studio.Contracts.Variables.SearchableVariableType.Constant && QueryArgs.VariableType == UiPath.Studio.Contracts.Variables.SearchableVariableType.Constant)
+            if (r.VariableType == UiPath.Studio.Contracts.Variables.SearchableVariableType.GlobalConstant && QueryArgs.VariableType == UiPath.Studio.Contracts.Variables.SearchableVariableType.GlobalConstant)
             {
                 return r.Id.EndsWith(VariableReference.GetId(null, "GlobalConstants." + QueryArgs.VariableName)); 
             }

@@ -23,6 +23,7 @@ internal static class ServiceRegistry
         serviceLocator.RegisterType<IDetectChangesJob, DetectChangesJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IFileHashJob, FileHashJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IWriteFileModelJob, WriteJob>(RegistrationType.Scoped);
+        serviceLocator.RegisterType<IWriteFileHashJob, HashWriteJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<DummyQueryResult>, DummyQueryJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<QueryWorkflowModelResult>, QueryWorkflowModelJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<QueryTriggerModelResult>, QueryTriggerModelJob>(RegistrationType.Scoped);
@@ -34,6 +35,7 @@ internal static class ServiceRegistry
         serviceLocator.RegisterType<IDbQueryJob<QueryVariableReferencesResult>, QueryVariableReferencesJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<QueryPackageBindingReferencesResult>, QueryPackageBindingReferencesJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<QueryJsonRecordResult>, QueryJsonRecordJob>(RegistrationType.Scoped);
+        serviceLocator.RegisterType<IDbQueryJob<QueryFileHashResult>, QueryFileHashJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbQueryJob<SearchWorkflowContentResult>, SearchWorkflowContentJob>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDisposableJobContext, JobContext>(RegistrationType.Scoped);
         serviceLocator.RegisterType<IDbSetupService, LiteDbSetupService>();

@@ -19,4 +19,7 @@ public interface IJobFactory
     QueryVariableReferencesJob.Factory QueryVariableReferencesJobFactory { get; }
     QueryPackageBindingReferencesJob.Factory QueryPackageBindingReferencesJobFactory { get; }
     QueryJsonRecordJob.Factory QueryJsonRecordJobFactory { get; }
+    FileHashJob.Factory FileHashJobFactory { get; }
+    HashWriteJob.Factory HashWriteJobFactory { get; }
+    QueryFileHashJob.Factory QueryFileHashJobFactory { get; }
 }
