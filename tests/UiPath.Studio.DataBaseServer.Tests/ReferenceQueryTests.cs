@@ -91,7 +91,6 @@ public sealed partial class DataBaseServerTests
 
         var trigger = Assert.Single(Assert.Single(await Query<QueryTriggerModelResult>(server, new QueryTriggerModelArgs { Workflows = [helper] })).TriggerModels);
         File.Delete(helper);
-        await Init(server);
 
         Assert.Equal(("morning", "Triggers", "New Order"), (trigger.Local.TriggerId, trigger.Start.DisplayName, trigger.Integration.DisplayName));
         Assert.Empty(await Query<QueryTriggerModelResult>(server, new QueryTriggerModelArgs { Workflows = [helper] }));
@@ -183,7 +182,7 @@ public sealed partial class DataBaseServerTests
               <ui:InvokeWorkflowFile DisplayName="Run Helper" WorkflowFileName="Helper.xaml" sap2010:WorkflowViewState.IdRef="InvokeWorkflowFile_1" />
               <ui:ClickObject DisplayName="Click Login" ObjectReference="obj-login" sap2010:WorkflowViewState.IdRef="ClickObject_1" />
               <ui:WaitSyncObject DisplayName="Wait Ready" SyncObject="ready" sap2010:WorkflowViewState.IdRef="WaitSyncObject_1" />
-              <ui:AddQueueItem DisplayName="Queue Order" QueueName="&quot;Orders&quot;" sap2010:WorkflowViewState.IdRef="AddQueueItem_1" />
+              <ui:AddQueueItem DisplayName="Queue Order" QueueName="Orders" sap2010:WorkflowViewState.IdRef="AddQueueItem_1" />
             </Sequence>
             """, """<x:Members><x:Property Name="in_Name" Type="InArgument(x:String)" /></x:Members>"""));
         var helper = Write("Helper.xaml", Workflow("Helper", """

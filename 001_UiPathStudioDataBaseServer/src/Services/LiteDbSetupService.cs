@@ -85,7 +85,6 @@ namespace UiPath.Studio.DataBaseServer.Services
             dbContext.DeleteChunks<ActivityReferenceDbRecord>(id);
             dbContext.DeleteChunks<VariableReferenceDbRecord>(id);
             dbContext.DeleteChunks<PackageBindingReferenceDbRecord>(id);
-            dbContext.DeleteById<TriggerReferenceDbRecord>(id);
             dbContext.DeleteJsonRecordsForFile(id);
         }
 

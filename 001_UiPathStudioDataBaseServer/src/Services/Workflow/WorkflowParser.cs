@@ -199,17 +199,6 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
                 }
             }
 
-            // This runs before children are parsed. The hook's data is on the model by the
-            // time recursion uses it as a parent.
-            parsedRoot.Id = _idBehavior.GetElementId(activity);
-            ParseHook(activity, parsedRoot);
-
-            if (childrenList != null && childrenList.Count > 0)
-            {
-                foreach (var child in childrenList)
-                    children.Add(ParseActivity(child, parsedRoot, parsedRoot, parsedRoot.Context, visited, cancellationToken));
-            }
-
             parsedRoot.ImmediateParent = immediateParent;
             parsedRoot.Type = activityType.AssemblyQualifiedName;
             parsedRoot.DisplayName = displayName;
@@ -222,6 +211,18 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             parsedRoot.Children = children;
             parsedRoot.Parent = parent;
             parsedRoot.ToolboxName = activityType.GetSearchClassNameFromActivityType();
+
+            // This runs once the members are set (package bindings read them) and before children
+            // are parsed. The hook's data is on the model by the time recursion uses it as a parent.
+            parsedRoot.Id = _idBehavior.GetElementId(activity);
+            ParseHook(activity, parsedRoot);
+
+            if (childrenList != null && childrenList.Count > 0)
+            {
+                foreach (var child in childrenList)
+                    children.Add(ParseActivity(child, parsedRoot, parsedRoot, parsedRoot.Context, visited, cancellationToken));
+            }
+
             return parsedRoot;
         }
 
