@@ -21,6 +21,6 @@ public static class StudioLogManager
             : logFile;
         var config = new LoggingConfiguration();
         config.AddRule(NLog.LogLevel.Info, NLog.LogLevel.Fatal, new FileTarget("file") { FileName = path, Layout = Layout });
-        NLog.LogManager.Configuration = config;
+        LogManager.Configuration = config;
     }
 }
