@@ -1,7 +1,9 @@
-// Stand-in for the platform's shared helpers (UiPath.Shared).
+// Stand-in for the designer platform's helpers (UiPath.Studio.Platform.Contracts).
 using System.Reflection;
 
-namespace UiPath.Shared;
+using UiPath.Shared;
+
+namespace UiPath.Studio.Platform.Contracts;
 
 public static class AssemblyUtils
 {
