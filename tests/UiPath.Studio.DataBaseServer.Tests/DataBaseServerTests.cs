@@ -1,8 +1,10 @@
 using System.Collections.Concurrent;
 using System.IO.Pipes;
+using LiteDB;
 using UiPath.Ipc;
 using UiPath.Studio.App.ServiceLocator;
 using UiPath.Studio.Contracts;
+using UiPath.Studio.DataBaseServer.DataAccess.Models;
 using UiPath.Studio.DataBaseServer.Shared.Interfaces;
 using UiPath.Studio.DataBaseServer.Shared.Models.Base;
 using UiPath.Studio.Analyzer.Models;
@@ -140,6 +142,25 @@ public sealed class DataBaseServerTests : IDisposable
         var references = await Query<QueryFileReferencesResult>(server, new QueryFileReferencesArgs { Workflows = files, ReferencedFileName = files[0] });
         var reference = Assert.Single(Assert.Single(references).References);
         Assert.Equal(("Caller.xaml", "Main.xaml", "Run Main"), (references[0].InvokerFileName, reference.ReferencedFileName, reference.Activity.DisplayName));
+    }
+
+    [Fact]
+    public async Task InitAgainDropsTheRecordsOfMissingFilesAndOfFilesThatDidNotParse()
+    {
+        var server = await StartAndInit();
+        var files = WriteProject().Append(Write("Broken.xaml", Workflow("Broken", "<NoSuchActivity />"))).ToArray();
+        await server.Parse(Guid.NewGuid(), new DataBaseParseArgs { Workflows = files });
+        await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+        File.Delete(files[1]);
+
+        await server.Init(Guid.NewGuid(), InitArgs(_project));
+        await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
+
+        await server.PauseDatabaseAccess();
+        var database = Directory.GetFiles(Path.Combine(_project, ".local", "db"), "*.db").Single();
+        using var db = new LiteDatabase(new ConnectionString { Filename = database, ReadOnly = true });
+        var stored = db.GetCollection<DetectChangesDbRecord>(nameof(DetectChangesDbRecord)).FindAll().Select(r => r.FileName);
+        Assert.Equal(["Caller.xaml", "Main.xaml"], stored.Order());
     }
 
     [Fact]

@@ -183,6 +183,7 @@ public sealed class JobRunner : IJobRunner, IDisposable
         var batchSize = GetBatchSize(parseArgs.Workflows.Count);
         var args = new JobExecuteArgs<IReadOnlyCollection<DetectChangesResult>>
         {
+            CancellationToken = ct,
             OnPartialResultAvailable = results =>
             {
                 foreach (var chunk in results

@@ -94,7 +94,7 @@ namespace UiPath.Studio.DataBaseServer.Services
             {
                 Trace.TraceInformation("Exec CleanUpDb");
                 using var dbContext = _dbService.CreateContext(readOnly: false);
-                var records = dbContext.FindAll<DetectChangesDbRecord>();
+                var records = dbContext.FindAll<DetectChangesDbRecord>().ToList();
                 var projectFolder = initArgs.ProjectFolder;
                 using (var trans = dbContext.BeginTrans())
                 {
