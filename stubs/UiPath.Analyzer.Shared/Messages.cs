@@ -24,6 +24,7 @@ namespace UiPath.Analyzer.Shared
         public string Description { get; set; }
         public TraceLevel ErrorSeverity { get; set; }
         public string FilePath { get; set; }
+        public UiPath.Shared.Workflow.CompositeActivityId ActivityId { get; set; }
         public string ActivityDisplayName { get; set; }
         public string WorkflowDisplayName { get; set; }
         public AnalyzerItem Item { get; set; }

@@ -15,6 +15,8 @@ public sealed class ActivitiesMetadataReader : IActivitiesMetadataReader
 {
     private static readonly JsonSerializerOptions Options = new() { PropertyNameCaseInsensitive = true };
 
+    public static ActivitiesAssemblyInformation ParseActivityMetadataJson(Assembly assembly) => new ActivitiesMetadataReader().ParseActivityMetadata(assembly);
+
     public ActivitiesAssemblyInformation ParseActivityMetadata(Assembly assembly)
     {
         var name = assembly.GetManifestResourceNames()

@@ -5,7 +5,6 @@ using System.Text;
 using CommandLine;
 using System.Windows;
 using Microsoft.CodeAnalysis;
-using UiPath.Analyzer.Shared.Contracts;
 using UiPath.Studio.Analyzer.Configuration;
 using UiPath.Analyzer.Shared.Models;
 using UiPath.Studio.App.Logging;

@@ -44,6 +44,7 @@ using UiPath.Studio.Api.Telemetry;
 using UiPath.Studio.Api.Theme;
 using UiPath.Studio.Contracts.Interfaces;
 using Error = UiPath.Studio.Activities.Api.Error;
+using Activity = System.Activities.Activity;
 using UiPath.Studio.Activities.Api.AiRobot;
 
 namespace UiPath.Studio.Analyzer.Api;

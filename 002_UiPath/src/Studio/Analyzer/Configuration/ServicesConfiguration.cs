@@ -69,7 +69,7 @@ namespace UiPath.Studio.Analyzer.Configuration
         {
             serviceLocator.RegisterType<IAnalyzerGovernanceFilterService, AnalyzerGovernanceFilterService>(RegistrationType.Transient);
             serviceLocator.RegisterType<IFileSystem, FileSystem>();
-            serviceLocator.RegisterType<IFileSystemService, FileSystemService>();
+            serviceLocator.RegisterType<IFileSystemService, Studio.Shared.Services.FileSystemService>();
             serviceLocator.RegisterType<IWorkflowAnalyzer, WorkflowAnalyzerService>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IIpcServer, AnalyzerServiceFactory>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IRuleConfigurationService, RuleConfigurationService>(RegistrationType.Singleton);
@@ -110,8 +110,8 @@ namespace UiPath.Studio.Analyzer.Configuration
             serviceLocator.RegisterType<AnalyzeProjectDefinitionJob>(RegistrationType.Transient);
             serviceLocator.RegisterType<IProjectModelMapper, ProjectModelMapper>();
             serviceLocator.RegisterType<ITextExpressionClassMethods, TextExpressionWrapper>();
-            serviceLocator.RegisterType<IWorkflowDesignApi, WorkflowDesignApi>(RegistrationType.Transient);
-            serviceLocator.RegisterType<Studio.Activities.Api.Settings.IActivitiesSettingsService, IAnalyzerActivitiesSettingsService, ActivitiesSettingsService>(RegistrationType.Singleton);
+            serviceLocator.RegisterType<IWorkflowDesignApi, Api.WorkflowDesignApi>(RegistrationType.Transient);
+            serviceLocator.RegisterType<Studio.Activities.Api.Settings.IActivitiesSettingsService, IAnalyzerActivitiesSettingsService, Api.ActivitiesSettingsService>(RegistrationType.Singleton);
             serviceLocator.RegisterType<ISettingsCache, SettingsCache>(RegistrationType.Singleton);
             serviceLocator.RegisterType<ISettingsLoader, SettingsReader>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IExpressionService, AnalyzerExpressionService>(RegistrationType.Singleton);
@@ -121,6 +121,7 @@ namespace UiPath.Studio.Analyzer.Configuration
             serviceLocator.RegisterType<IParentProcessMonitor, ParentProcessMonitor>(RegistrationType.Singleton);
             serviceLocator.RegisterType<IBinAssemblyResolver, BinAssemblyResolver>(RegistrationType.Singleton);
             ServiceRegistry.Register(serviceLocator);
+            Ipc.Shared.Configuration.ServiceRegistry.RegisterServerServices(serviceLocator);
             serviceLocator.RegisterType<ILightValidationService, LightValidationService>();
             serviceLocator.RegisterType<ITextExpressionClassMethods, TextExpressionWrapper>();
             serviceLocator.RegisterType<IErrorSourceFactoryService, ErrorSourceFactoryService>();

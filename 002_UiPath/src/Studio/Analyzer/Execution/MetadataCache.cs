@@ -8,7 +8,6 @@ using UiPath.Studio.Activities.Api.Analyzer.Rules;
 using UiPath.Studio.Analyzer.Execution.Jobs;
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Analyzer.Rules;
-using UiPath.Studio.Analyzer.Utilities;
 using UiPath.Studio.Contracts;
 using UiPath.Workflow.Analyzer.Execution.Interfaces;
 

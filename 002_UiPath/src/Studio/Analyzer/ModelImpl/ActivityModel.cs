@@ -5,6 +5,7 @@ namespace UiPath.Studio.Analyzer.ModelImpl
 {
     internal class ActivityModel : IActivityModel
     {
+        public string Id { get; set; }
         public string Type { get; set; }
         public string DisplayName { get; set; }
         public IReadOnlyCollection<IVariableModel> Variables { get; set; } = new List<VariableModel>();

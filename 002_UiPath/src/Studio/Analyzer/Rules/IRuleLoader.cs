@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Microsoft.CodeAnalysis.Diagnostics;
 using UiPath.Studio.Activities.Api.Analyzer.Rules;
 using UiPath.Studio.Analyzer.Models;
 
@@ -31,5 +32,7 @@ namespace UiPath.Studio.Analyzer.Rules
         /// A null file filter means no pattern filter is applied to the additional folder.
         /// </summary>
         void SetAdditionalRuleFolder(string additionalRuleFolder, string fileFilter = null);
+
+        DiagnosticAnalyzer[] GetCodedRules();
     }
 }

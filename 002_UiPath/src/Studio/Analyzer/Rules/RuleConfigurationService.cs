@@ -124,7 +124,7 @@ namespace UiPath.Studio.Analyzer.Rules
         // returns whether or not the rules configuration allows to run the given rule
         private bool ConfigureRule<T>(Rule<T> ruleToConfig) where T : IInspectionObject
         {
-            var ruleConfigEntry = _ruleConfig.Rules.FirstOrDefault(r => r.RuleId == ruleToConfig.Id);
+            var ruleConfigEntry = _ruleConfig.Rules.FirstOrDefault(r => string.Equals(r.RuleId, ruleToConfig.Id, StringComparison.OrdinalIgnoreCase));
             if (ruleConfigEntry == null)
             {
                 // the rule was not found in the config file => create an entry for it in the configuration
@@ -158,7 +158,7 @@ namespace UiPath.Studio.Analyzer.Rules
         // returns whether or not the rules configuration allows to run the given counter
         private bool ConfigureCounter<T>(Counter<T> counterToConfig) where T : IInspectionObject
         {
-            var counterConfigEntry = _ruleConfig.Counters.FirstOrDefault(c => c.CounterId == counterToConfig.Id);
+            var counterConfigEntry = _ruleConfig.Counters.FirstOrDefault(c => string.Equals(c.CounterId, counterToConfig.Id, StringComparison.OrdinalIgnoreCase));
 
             if (counterConfigEntry == null)
             {
@@ -461,7 +461,7 @@ namespace UiPath.Studio.Analyzer.Rules
             {
                 if (entry.IsRule)
                 {
-                    var r = _ruleConfig.Rules.FirstOrDefault(r => r.RuleId == entry.Id);
+                    var r = _ruleConfig.Rules.FirstOrDefault(r => string.Equals(r.RuleId, entry.Id, StringComparison.OrdinalIgnoreCase));
                     if (r != null)
                     {
                         r.IsEnabled = entry.IsEnabled;
@@ -481,7 +481,7 @@ namespace UiPath.Studio.Analyzer.Rules
                 }
                 else
                 {
-                    var c = _ruleConfig.Counters.FirstOrDefault(r => r.CounterId == entry.Id);
+                    var c = _ruleConfig.Counters.FirstOrDefault(r => string.Equals(r.CounterId, entry.Id, StringComparison.OrdinalIgnoreCase));
                     if (c != null)
                     {
                         c.IsEnabled = entry.IsEnabled;

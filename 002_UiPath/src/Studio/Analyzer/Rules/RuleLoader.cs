@@ -90,19 +90,19 @@ internal sealed class RuleLoader : AnalyzerConfigurationService, IRuleLoader
         IReadOnlyCollection<Counter> IRuleLoader.GetCounters()
            => GetCounters();
 
-        IReadOnlyCollection<Counter<T>> IRuleLoader.GetCounters<T>() where T : class
+        IReadOnlyCollection<Counter<T>> IRuleLoader.GetCounters<T>()
             => GetCounters<T>();
 
         IReadOnlyCollection<Metadata> IRuleLoader.GetMetadata()
             => GetMetadata();
 
-        IReadOnlyCollection<Metadata<T>> IRuleLoader.GetMetadata<T>() where T : class
+        IReadOnlyCollection<Metadata<T>> IRuleLoader.GetMetadata<T>()
             => GetMetadata<T>();
 
         IReadOnlyCollection<Rule> IRuleLoader.GetRules()
             => GetRules();
 
-        IReadOnlyCollection<Rule<T>> IRuleLoader.GetRules<T>() where T : class
+        IReadOnlyCollection<Rule<T>> IRuleLoader.GetRules<T>()
             => GetRules<T>();
 #endregion
     }

@@ -9,7 +9,6 @@ using UiPath.Studio.Analyzer.Rules;
 using UiPath.Studio.Ipc.Shared;
 using UiPath.Workflow.Analyzer.Execution;
 using UiPath.Workflow.Analyzer.Execution.Interfaces;
-using UiPath.Workflow.Analyzer.Execution.Internal;
 
 namespace UiPath.Studio.Analyzer.Service
 {

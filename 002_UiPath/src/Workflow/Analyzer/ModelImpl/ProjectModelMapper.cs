@@ -95,7 +95,7 @@ internal sealed class ProjectModelMapper : IProjectModelMapper
         var context = projectWorkItem.ObjectBrowserContext;
         if (context != null)
         {
-            summary.ObjectBrowserSummary = new()
+            summary.ObjectBrowserSummary = new ObjectBrowserSummary()
             {
                 LibraryPaths = _objectBrowserService.GetDependenciesWithObjectBrowserElements(context.ObjectBrowserPackages, context.ProjectPackageMapping)
                 .GetResult(),

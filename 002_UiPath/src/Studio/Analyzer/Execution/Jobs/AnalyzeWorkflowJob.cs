@@ -141,7 +141,7 @@ internal class AnalyzeWorkflowJob : JobBase
         {
             foreach (var state in stateMachine.States)
             {
-                foreach (var varRule in _ruleConfigurationService.GetActiveRules(state).Where(r => _filter(r)))
+                foreach (var varRule in _ruleConfigurationService.GetActiveRules<IVariableContainer>(state).Where(r => _filter(r)))
                 {
                     var vvarRuleJob = _variableContainerRuleJobFactory(Ticket);
                     vvarRuleJob.Rule = varRule;

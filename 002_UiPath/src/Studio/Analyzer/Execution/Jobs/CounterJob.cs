@@ -1,8 +1,7 @@
 using System.Diagnostics;
-using UiPath.Shared.Studio;
 using UiPath.Studio.Activities.Api.Analyzer.Rules;
 using UiPath.Studio.Analyzer.Service;
-using UiPath.Studio.Analyzer.Utils;
+using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Contracts.Utils;
 
 namespace UiPath.Studio.Analyzer.Execution.Jobs;

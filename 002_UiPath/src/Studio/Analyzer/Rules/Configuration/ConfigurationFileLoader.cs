@@ -133,8 +133,8 @@ namespace UiPath.Studio.Analyzer.Rules.Configuration;
 
         private static RuleConfig RemoveDuplicateEntries(RuleConfig ruleConfig)
         {
-            ruleConfig.Rules = ruleConfig.Rules.GroupBy(rule => rule.RuleId).Select(g => g.First()).ToList();
-            ruleConfig.Counters = ruleConfig.Counters.GroupBy(rule => rule.CounterId).Select(g => g.First()).ToList();
+            ruleConfig.Rules = ruleConfig.Rules.GroupBy(rule => rule.RuleId, StringComparer.OrdinalIgnoreCase).Select(g => g.First()).ToList();
+            ruleConfig.Counters = ruleConfig.Counters.GroupBy(rule => rule.CounterId, StringComparer.OrdinalIgnoreCase).Select(g => g.First()).ToList();
 
             return ruleConfig;
         }
