@@ -1,5 +1,5 @@
-// Stand-in for an activities package's analyzer rules: two development rules (an activity rule and a workflow
-// rule with a parameter), a project rule of the business profile, and an activity counter.
+// Stand-in for an activities package's analyzer rules: development rules on activities, workflows (with a
+// parameter) and the project definition, a project rule of the business profile, and an activity counter.
 using System.Diagnostics;
 using UiPath.Studio.Activities.Api.Analyzer;
 using UiPath.Studio.Activities.Api.Analyzer.Rules;
@@ -33,6 +33,12 @@ public sealed class SampleRulesRegistration : IRegisterAnalyzerConfiguration
             ApplicableScopes = new List<string> { "BusinessRule" }
         });
 
+        workflowAnalyzerConfigService.AddRule(new Rule<IProjectSummary>("Project name has spaces", "SA-PRJ-002", InspectProjectName)
+        {
+            RecommendationMessage = "Name the project without spaces.",
+            ErrorLevel = TraceLevel.Info
+        });
+
         workflowAnalyzerConfigService.AddCounter(new Counter<IActivityModel>("Activities", "SA-ANA-001", CountActivities));
     }
 
@@ -56,6 +62,9 @@ public sealed class SampleRulesRegistration : IRegisterAnalyzerConfiguration
 
     private static InspectionResult InspectEntryPoint(IProjectModel project, Rule rule)
         => project.EntryPoint != null ? new InspectionResult() : Report(rule, $"{project.DisplayName} has no entry point.");
+
+    private static InspectionResult InspectProjectName(IProjectSummary project, Rule rule)
+        => project.DisplayName?.Contains(' ') != true ? new InspectionResult() : Report(rule, $"'{project.DisplayName}' has spaces.");
 
     private static InspectionResult Report(Rule rule, string message) => new()
     {

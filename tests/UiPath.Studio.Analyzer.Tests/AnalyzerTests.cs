@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using Newtonsoft.Json.Linq;
 using UiPath.Analyzer.Shared;
@@ -21,6 +22,7 @@ public sealed class AnalyzerTests : IDisposable
     private readonly string _appData = Directory.CreateTempSubdirectory("analyzer").FullName;
     private readonly string _previousAppData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     private readonly List<IServiceLocator> _locators = [];
+    private readonly List<AnalyzerClient> _clients = [];
 
     public AnalyzerTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", _appData);
 
@@ -28,6 +30,7 @@ public sealed class AnalyzerTests : IDisposable
 
     public void Dispose()
     {
+        _clients.ForEach(c => c.Dispose());
         _locators.ForEach(l => l.Dispose());
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousAppData);
         Directory.Delete(_appData, true);
@@ -39,7 +42,7 @@ public sealed class AnalyzerTests : IDisposable
         var development = Print("-g");
         var business = Print("-g", "-k", "Business");
 
-        Assert.Equal(["SA-DBP-001", "SA-DBP-002"], Ids(development, "Rules"));
+        Assert.Equal(["SA-DBP-001", "SA-DBP-002", "SA-PRJ-002"], Ids(development, "Rules"));
         Assert.Equal(["SA-ANA-001"], Ids(development, "Counters"));
         Assert.Equal(["SA-DBP-002", "SA-PRJ-001"], Ids(business, "Rules"));
         Assert.Empty(Ids(business, "Counters"));
@@ -55,14 +58,40 @@ public sealed class AnalyzerTests : IDisposable
     [Fact]
     public async Task ServiceAnswersTheHandshakeOnItsPipe()
     {
-        var analyzer = Register().ResolveType<IIpcServer>();
-        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
-        _ = analyzer.RunServer(endpoint);
-        using var client = new AnalyzerClient();
-
-        var proxy = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        var proxy = await Connect();
 
         Assert.True(await proxy.Handshake(new UiPath.Ipc.Message<HandshakeArgs>(new HandshakeArgs { ParentProcessId = Environment.ProcessId })));
+    }
+
+    [Fact]
+    public async Task ValidationReportsTheExpressionThatDoesNotParseWithItsActivity()
+    {
+        var proxy = await Connect();
+        var project = Project(("Main.xaml", "[\"Hello\"]"), ("Broken.xaml", "[\"Total: \" + (1 + ]"));
+
+        Assert.True(await proxy.ValidateProject(project));
+
+        Assert.False(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        var message = Assert.Single(_callback.Messages);
+        Assert.Equal((project.Files[1].Path, "1.1.1", TraceLevel.Error), (message.FilePath, message.ActivityId.PlatformId, message.ErrorSeverity));
+        Assert.Contains("Log", message.Description);
+        Assert.Equal(project.Files.Select(f => f.Path).Order(), _callback.CompletedItems.Select(i => i.Path).Order());
+    }
+
+    [Fact]
+    public async Task ProjectDefinitionGetsTheProjectSummaryRulesAfterACancelledRun()
+    {
+        var proxy = await Connect();
+        var project = Project(("Main.xaml", "[\"Hello\"]"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+        await proxy.CancelAll();
+
+        Assert.True(await proxy.AnalyzeProjectDefinition(project));
+
+        Assert.True(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        var message = Assert.Single(_callback.Messages);
+        Assert.Equal(("SA-PRJ-002", TraceLevel.Info, null), (message.ErrorCode, message.ErrorSeverity, message.FilePath));
+        Assert.Equal(project.Path, Assert.Single(_callback.CompletedItems).Path);
     }
 
     [Fact]
@@ -73,7 +102,7 @@ public sealed class AnalyzerTests : IDisposable
         await analyzer.LoadAssembliesAndConfiguration([], "Development", false);
         var entries = await analyzer.GetRules();
 
-        Assert.Equal(["SA-DBP-001:Activity:True", "SA-DBP-002:Workflow:True", "SA-ANA-001:Activity:False"], entries.Select(e => $"{e.Id}:{e.Scope}:{e.IsRule}"));
+        Assert.Equal(["SA-DBP-001:Activity:True", "SA-DBP-002:Workflow:True", "SA-PRJ-002:Project:True", "SA-ANA-001:Activity:False"], entries.Select(e => $"{e.Id}:{e.Scope}:{e.IsRule}"));
         var parameter = Assert.Single(entries.Single(e => e.Id == "SA-DBP-002").Parameters);
         Assert.Equal(("MaxArguments", "10"), (parameter.Key, parameter.DefaultValue));
     }
@@ -108,6 +137,33 @@ public sealed class AnalyzerTests : IDisposable
         Assert.Single(rules.GetActiveRules<IWorkflowModel>(null));
     }
 
+    private readonly Callback _callback = new();
+
+    private async Task<IWorkflowAnalyzer> Connect()
+    {
+        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
+        _ = Register().ResolveType<IIpcServer>().RunServer(endpoint);
+        var client = new AnalyzerClient(_callback);
+        _clients.Add(client);
+        return await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+    }
+
+    /// <summary>A project "Demo Project" with one workflow per (file, expression): a sequence whose WriteLine writes the expression.</summary>
+    private ProjectWorkItem Project(params (string File, string Expression)[] workflows)
+    {
+        var files = workflows.Select(w =>
+        {
+            var path = Path.Combine(_appData, w.File);
+            File.WriteAllText(path, $"""
+                <Activity x:Class="{Path.GetFileNameWithoutExtension(w.File)}" xmlns="http://schemas.microsoft.com/netfx/2009/xaml/activities" xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
+                  <Sequence><WriteLine DisplayName="Log" Text="{System.Security.SecurityElement.Escape(w.Expression)}" /></Sequence>
+                </Activity>
+                """);
+            return new WorkItem { Path = path };
+        });
+        return new ProjectWorkItem { Path = Path.Combine(_appData, "project.json"), Directory = _appData, DisplayName = "Demo Project", Files = files.ToArray() };
+    }
+
     private IServiceLocator Register()
     {
         var locator = ServiceLocator.New();
@@ -131,20 +187,41 @@ public sealed class AnalyzerTests : IDisposable
     private static string[] Ids(JObject config, string list)
         => config["EmbeddedRulesConfig"][list].Select(e => e.Value<string>("Id")).ToArray();
 
-    private sealed class AnalyzerClient() : IpcFactoryBase<IWorkflowAnalyzer, IWorkflowAnalyzerCallback>("Tests", new Callback(), null, null)
+    private sealed class AnalyzerClient(Callback callback) : IpcFactoryBase<IWorkflowAnalyzer, IWorkflowAnalyzerCallback>("Tests", callback, null, null)
     {
         protected override string AppName => "UiPath.Studio.Analyzer";
 
         protected override string FormatArguments(string endpoint) => $"--endpoint {endpoint}";
     }
 
+    /// <summary>The client's side: keeps the messages and completed items, and the end of the work.</summary>
     private sealed class Callback : IWorkflowAnalyzerCallback
     {
-        public Task<bool> SendMessage(AnalyzerMessage message) => Task.FromResult(true);
-        public Task<bool> SendMessages(AnalyzerMessage[] messages) => Task.FromResult(true);
+        public ConcurrentQueue<AnalyzerMessage> Messages { get; } = new();
+        public ConcurrentQueue<WorkItem> CompletedItems { get; } = new();
+        public TaskCompletionSource<bool> Completed { get; } = new();
+
+        public Task<bool> SendMessage(AnalyzerMessage message) => SendMessages([message]);
+
+        public Task<bool> SendMessages(AnalyzerMessage[] messages)
+        {
+            messages.ToList().ForEach(Messages.Enqueue);
+            return Task.FromResult(true);
+        }
+
         public Task<bool> SendMetadataMessage(AnalyzerMetadataMessage message) => Task.FromResult(true);
         public Task<bool> SendMetadataMessages(AnalyzerMetadataMessage[] messages) => Task.FromResult(true);
-        public Task JobCompleted(WorkItem item) => Task.CompletedTask;
-        public Task WorkCompleted(bool isValid) => Task.CompletedTask;
+
+        public Task JobCompleted(WorkItem item)
+        {
+            CompletedItems.Enqueue(item);
+            return Task.CompletedTask;
+        }
+
+        public Task WorkCompleted(bool isValid)
+        {
+            Completed.TrySetResult(isValid);
+            return Task.CompletedTask;
+        }
     }
 }

@@ -54,6 +54,17 @@ namespace UiPath.Studio.Analyzer.AssemblyLoading
 
         public void LoadAssemblies(IEnumerable<AssemblyName> assemblies)
         {
+            foreach (var assemblyName in assemblies.Where(a => !_assemblies.ContainsKey(a.Name)))
+            {
+                try
+                {
+                    _assemblies.TryAdd(assemblyName.Name, new AssemblyReference { Assembly = Assembly.Load(assemblyName), AssemblyName = assemblyName });
+                }
+                catch (Exception ex)
+                {
+                    Trace.TraceError(ex.ToString());
+                }
+            }
         }
 
         public void LoadAssemblies(string[] assemblies)

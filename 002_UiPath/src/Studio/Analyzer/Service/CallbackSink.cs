@@ -91,10 +91,13 @@ namespace UiPath.Studio.Analyzer.Service
                 return Task.CompletedTask;
             }
 
+            FlagJobStart();
+
             AddWorkItem(() =>
             {
                 Trace.TraceInformation($"Analyzer job completed: {item.WorkItemId}");
 
+                using (new DisposableAction(FlagJobEnd))
                 foreach (var analyzerCallback in _callbacks)
                 {
                     if (CancellationToken.IsCancellationRequested)
@@ -104,6 +107,8 @@ namespace UiPath.Studio.Analyzer.Service
 
                     analyzerCallback.JobCompleted(item);
                 }
+
+                TriggerWorkCompleted();
             });
 
             return Task.CompletedTask;
@@ -154,8 +159,7 @@ namespace UiPath.Studio.Analyzer.Service
 
             AddWorkItem(() =>
             {
-                using var disposable = new DisposableAction(FlagJobEnd);
-
+                using (new DisposableAction(FlagJobEnd))
                 foreach (var analyzerCallback in _callbacks)
                 {
                     if (CancellationToken.IsCancellationRequested)

@@ -32,7 +32,7 @@ internal sealed class LightValidationJob : JobBase
 
     protected override ExecutionResult ExecuteInternal()
     {
-        var executionResult = new ExecutionResult();
+        var executionResult = new ExecutionResult { Affectedjob = this };
         try
         {
             Ticket.CancellationToken.ThrowIfCancellationRequested();

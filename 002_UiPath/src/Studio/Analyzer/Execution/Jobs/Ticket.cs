@@ -45,7 +45,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
 
         public int Decrement() => Interlocked.Decrement(ref _count);
 
-        public void Complete() => _taskCompletionSource.SetResult(true);
+        public void Complete() => _taskCompletionSource.TrySetResult(true);
 
         public void Increment()
         {
