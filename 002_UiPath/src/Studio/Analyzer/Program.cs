@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using CommandLine;
+using NLog;
 using System.Windows;
 using Microsoft.CodeAnalysis;
 using UiPath.Studio.Analyzer.Configuration;
