@@ -518,6 +518,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(stateType))
                 if (property.Name == "Id")
                     stateMachineState.Id = property.GetValue(currentState).ToString();
+            stateMachineState.Id ??= _idBehavior.GetElementId(currentState);
             stateMachineState.Transitions = GetTransitionList(currentState, childrenSet, parentActivity, stateMachineState, visited, cancellationToken);
             stateMachineState.DisplayName = currentState.DisplayName;
             stateMachineState.IsFinal = currentState.IsFinal;
@@ -607,6 +608,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(nodeType))
                 if (property.Name == "Id")
                     model.Id = property.GetValue(currentNode).ToString();
+            model.Id ??= _idBehavior.GetElementId(currentNode);
             model.Type = nodeType.AssemblyQualifiedName;
             model.OutConnections = outConnections;
             model.Owner = parentActivity;
