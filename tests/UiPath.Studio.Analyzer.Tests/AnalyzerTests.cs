@@ -8,6 +8,9 @@ using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Analyzer.Rules;
 using UiPath.Studio.App.ServiceLocator;
 using UiPath.Studio.Contracts;
+using UiPath.Studio.DataBaseServer.Shared.Interfaces;
+using UiPath.Studio.DataBaseServer.Shared.Models.Base;
+using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
 using UiPath.Studio.Ipc.Shared;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -137,7 +140,54 @@ public sealed class AnalyzerTests : IDisposable
         Assert.Single(rules.GetActiveRules<IWorkflowModel>(null));
     }
 
-    private readonly Callback _callback = new();
+    [Fact]
+    public async Task AnalyzesTheDatabaseServersModelsAndReplaysUnchangedFilesFromTheCache()
+    {
+        var database = await StartDataBaseServer();
+        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
+        _ = Task.Run(() => Program.MainAsync(["--endpoint", endpoint, "--database", database]));
+        var client = new AnalyzerClient(_callback);
+        _clients.Add(client);
+        var proxy = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        var project = Project(("Main.xaml", "[\"Hello\"]"), ("Broken.xaml", "[\"Hello\"]"));
+        File.WriteAllText(project.Files[1].Path, File.ReadAllText(project.Files[1].Path).Replace("<Sequence>", "<Sequence><NoSuchActivity />"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+
+        var first = await Analyze(proxy, project);
+        await proxy.CancelAll();
+        var second = await Analyze(proxy, project);
+
+        Assert.Contains((project.Files[0].Path, "SA-DBP-001", TraceLevel.Warning), first);
+        Assert.Contains((project.Files[1].Path, null, TraceLevel.Error), first);
+        Assert.Equal(first.Order(), second.Order());
+    }
+
+    private async Task<List<(string, string, TraceLevel)>> Analyze(IWorkflowAnalyzer proxy, ProjectWorkItem project)
+    {
+        _callback.Reset();
+        Assert.True(await proxy.AnalyzeFiles(project));
+        Assert.False(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.Equal(project.Files.Select(f => f.Path).Order(), _callback.CompletedItems.Select(i => i.Path).Order());
+        return _callback.Messages.Select(m => (m.FilePath, m.ErrorCode, m.ErrorSeverity)).ToList();
+    }
+
+    /// <summary>The database server on a pipe of the test's own, with the test's folder as its project.</summary>
+    private async Task<string> StartDataBaseServer()
+    {
+        var endpoint = "AnalyzerTests-db-" + Guid.NewGuid().ToString("N");
+        var locator = ServiceLocator.New();
+        _locators.Add(locator);
+        DataBaseServer.ServiceRegistry.Register(locator);
+        _ = locator.ResolveType<IIpcServer>().RunServer(endpoint);
+        var init = new DataBaseInit();
+        using var client = new DataBaseClient(init);
+        var server = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        await server.Init(Guid.NewGuid(), new DataBaseServerInitArgs { ProjectFolder = _appData, UiCultureName = "en-US" });
+        await init.Done.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        return endpoint;
+    }
+
+    private Callback _callback = new();
 
     private async Task<IWorkflowAnalyzer> Connect()
     {
@@ -197,9 +247,11 @@ public sealed class AnalyzerTests : IDisposable
     /// <summary>The client's side: keeps the messages and completed items, and the end of the work.</summary>
     private sealed class Callback : IWorkflowAnalyzerCallback
     {
-        public ConcurrentQueue<AnalyzerMessage> Messages { get; } = new();
-        public ConcurrentQueue<WorkItem> CompletedItems { get; } = new();
-        public TaskCompletionSource<bool> Completed { get; } = new();
+        public ConcurrentQueue<AnalyzerMessage> Messages { get; private set; } = new();
+        public ConcurrentQueue<WorkItem> CompletedItems { get; private set; } = new();
+        public TaskCompletionSource<bool> Completed { get; private set; } = new();
+
+        public void Reset() => (Messages, CompletedItems, Completed) = (new(), new(), new());
 
         public Task<bool> SendMessage(AnalyzerMessage message) => SendMessages([message]);
 
@@ -223,5 +275,25 @@ public sealed class AnalyzerTests : IDisposable
             Completed.TrySetResult(isValid);
             return Task.CompletedTask;
         }
+    }
+
+    private sealed class DataBaseClient(IDataBaseIpcCallback callback) : IpcFactoryBase<IDataBaseIpcService, IDataBaseIpcCallback>("Tests", callback, null, null)
+    {
+        protected override string AppName => "UiPath.Studio.DataBaseServer";
+
+        protected override string FormatArguments(string endpoint) => $"--endpoint {endpoint}";
+    }
+
+    /// <summary>The designer's side of the database server while it opens the project.</summary>
+    private sealed class DataBaseInit : IDataBaseIpcCallback
+    {
+        public TaskCompletionSource Done { get; } = new();
+        public Task OnJobCompleted(Guid jobId) => Task.FromResult(Done.TrySetResult());
+        public Task OnJobCanceled(Guid jobId) => Task.FromResult(Done.TrySetCanceled());
+        public Task OnJobException(Guid jobId, Exception exception) => Task.FromResult(Done.TrySetException(exception));
+        public Task OnJobProgress(Guid jobId, JobProgress progress) => Task.CompletedTask;
+        public Task<DataBaseSerializationMode> GetSerializationMode() => Task.FromResult(DataBaseSerializationMode.None);
+        public Task OnPartialResultsAvailable(Guid jobId, object[] results) => Task.CompletedTask;
+        public Task OnPartialResultsAvailableSerialized(Guid jobId, byte[] results) => Task.CompletedTask;
     }
 }

@@ -57,7 +57,7 @@ namespace UiPath.Studio.Analyzer
             StudioLogManager.Initialize(typeof(Program).Assembly.GetName().Name);
 
             var printOptions = new AnalyzerPrintOptions();
-            Parser.Default.ParseArguments<AnalyzerPrintOptions>(args)
+            new Parser(s => s.IgnoreUnknownArguments = true).ParseArguments<AnalyzerPrintOptions>(args)
                 .WithParsed(a => printOptions = a);
 
             if (printOptions.PrintGovernedRules)

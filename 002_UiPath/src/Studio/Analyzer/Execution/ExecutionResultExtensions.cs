@@ -168,6 +168,11 @@ internal static class ExecutionResultExtensions
                 break;
             }
 
+            case AnalyzeWorkflowJob workflowFileJob:
+            {
+                analyzerMessage.FilePath = workflowFileJob.FileName;
+                break;
+            }
             case CounterJob<IWorkflowModel> counterJob:
             {
                 counterJob.UpdateAnalyzerMessage(executionResult, analyzerMessage);

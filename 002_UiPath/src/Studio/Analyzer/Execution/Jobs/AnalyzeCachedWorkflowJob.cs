@@ -10,8 +10,8 @@ internal sealed class AnalyzeCachedWorkflowJob : JobBase
     private readonly IExecutionResultsCache _executionResultsCache;
     private readonly Func<ExecutionResult, bool> _filter;
 
-    public AnalyzeCachedWorkflowJob(IExecutionResultsCache executionResultsCache, ITicket jobTicket, string fileName, Func<ExecutionResult, bool> filter)
-        : base(jobTicket)
+    public AnalyzeCachedWorkflowJob(IExecutionResultsCache executionResultsCache, ITicket ticket, string fileName, Func<ExecutionResult, bool> filter)
+        : base(ticket)
     {
         _executionResultsCache = executionResultsCache;
         _filter = filter;

@@ -31,7 +31,7 @@ internal class AnalyzeWorkflowJob : JobBase
         ITicket ticket,
         QueryWorkflowModelResult parserResult,
         Func<Studio.Activities.Api.Analyzer.Rules.Rule, bool> filter = null,
-        WorkflowModel workflowModel = null)
+        IWorkflowModel workflowModel = null)
         : base(ticket)
     {
         _ruleConfigurationService = ruleConfigurationService;
