@@ -162,6 +162,24 @@ public sealed class AnalyzerTests : IDisposable
         Assert.Equal(first.Order(), second.Order());
     }
 
+    [Fact]
+    public async Task ProjectAnalysisAddsTheProjectRulesToTheFilesMessages()
+    {
+        var database = await StartDataBaseServer();
+        var locator = Register();
+        await locator.ResolveType<IDataBaseAdapter>().ConnectToServer(database, "Tests");
+        var proxy = await Connect(locator);
+        var project = Project(("Main.xaml", "[\"Hello\"]"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+
+        Assert.True(await proxy.AnalyzeProject(project));
+
+        Assert.True(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.Contains(("SA-PRJ-002", null), _callback.Messages.Select(m => (m.ErrorCode, m.FilePath)));
+        Assert.Contains(("SA-DBP-001", project.Files[0].Path), _callback.Messages.Select(m => (m.ErrorCode, m.FilePath)));
+        Assert.Equal([project.Files[0].Path, project.Path], _callback.CompletedItems.Select(i => i.Path).Order());
+    }
+
     private async Task<List<(string, string, TraceLevel)>> Analyze(IWorkflowAnalyzer proxy, ProjectWorkItem project)
     {
         _callback.Reset();
@@ -189,10 +207,10 @@ public sealed class AnalyzerTests : IDisposable
 
     private Callback _callback = new();
 
-    private async Task<IWorkflowAnalyzer> Connect()
+    private async Task<IWorkflowAnalyzer> Connect(IServiceLocator locator = null)
     {
         var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
-        _ = Register().ResolveType<IIpcServer>().RunServer(endpoint);
+        _ = (locator ?? Register()).ResolveType<IIpcServer>().RunServer(endpoint);
         var client = new AnalyzerClient(_callback);
         _clients.Add(client);
         return await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
