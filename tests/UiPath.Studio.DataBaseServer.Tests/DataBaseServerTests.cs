@@ -102,19 +102,6 @@ public sealed partial class DataBaseServerTests : IDisposable
     }
 
     [Fact]
-    public async Task AQueryThatCannotStartIsCanceledAndLeavesNoActiveJob()
-    {
-        var server = await StartAndInit();
-        var jobId = Guid.NewGuid();
-
-        var error = await Assert.ThrowsAsync<RemoteException>(() => server.Query(jobId, new QueryFileHashArgs { Workflows = ["a.xaml"] }));
-
-        Assert.Equal(typeof(NotImplementedException).FullName, error.Type);
-        Assert.Equal(jobId, await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCanceled)));
-        Assert.True(await server.PauseDatabaseAccess().WaitAsync(Timeout));
-    }
-
-    [Fact]
     public async Task PauseReleasesTheDatabaseFileAndHoldsNewJobsUntilResume()
     {
         var server = await StartAndInit();

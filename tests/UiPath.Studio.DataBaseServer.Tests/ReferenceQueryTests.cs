@@ -1,4 +1,5 @@
 using UiPath.Core.Activities;
+using UiPath.Ipc;
 using UiPath.Shared.Workflow;
 using UiPath.Studio.Contracts.Variables;
 using UiPath.Studio.DataBaseServer.Ipc.Models;
@@ -141,12 +142,13 @@ public sealed partial class DataBaseServerTests
         var (server, main, helper) = await StartOnReferenceProject();
         var jobId = Guid.NewGuid();
 
-        await Assert.ThrowsAnyAsync<Exception>(() => server.Query(jobId, new DataBaseParseArgs { Workflows = [main] }));
+        var error = await Assert.ThrowsAsync<RemoteException>(() => server.Query(jobId, new DataBaseParseArgs { Workflows = [main] }));
 
         var (id, exception) = ((Guid, Exception))await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobException));
-        Assert.Equal(jobId, id);
+        Assert.Equal((jobId, typeof(NotImplementedException).FullName), (id, error.Type));
         Assert.IsType<NotImplementedException>(exception);
         Assert.Single(await Query<QueryReferencedFilesResult>(server, new QueryReferencedFilesArgs { Workflows = [main, helper] }));
+        Assert.True(await server.PauseDatabaseAccess().WaitAsync(Timeout));
     }
 
     private async Task Init(IDataBaseIpcService server)
