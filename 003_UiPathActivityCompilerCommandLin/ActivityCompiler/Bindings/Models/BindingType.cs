@@ -1,0 +1,8 @@
+namespace UiPath.ActivityCompiler.Bindings.Models
+{
+    public enum BindingType
+    {
+        Connection,
+        Resource
+    }
+}
