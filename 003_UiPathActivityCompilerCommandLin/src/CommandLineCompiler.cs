@@ -38,6 +38,9 @@ public class CommandLineCompiler : ICommandLineCompiler
         options.SourceFiles ??= Array.Empty<string>();
         options.Dependencies ??= Array.Empty<string>();
         options.PrivateActivities ??= Array.Empty<string>();
+        options.MapperEntries ??= Array.Empty<string>();
+        options.WorkflowsToCompile ??= Array.Empty<string>();
+        options.OutOfBandReferences ??= Array.Empty<string>();
 
         RunCompiler(parentScope, options);
     }
@@ -102,11 +105,11 @@ public class CommandLineCompiler : ICommandLineCompiler
 
                 return;
             }
-        }
 
-        if (compilationPrerequisites.MapperEntries.Any())
-        {
-            _compiler.Compile(loggingScope, compilationDependencies);
+            if (compilationPrerequisites.MapperEntries.Any())
+            {
+                _compiler.Compile(loggingScope, compilationDependencies);
+            }
         }
     }
 

@@ -3,6 +3,7 @@ using CommandLine;
 
 namespace UiPath.ActivityCompiler.CommandLine.Options
 {
+    // Initial values repeat the parser's defaults, for options read from a file that leaves them out.
     [Verb(CommandLineVerbs.Run)]
     public class CommandLineOptions
     {
@@ -31,22 +32,22 @@ namespace UiPath.ActivityCompiler.CommandLine.Options
         public string Version { get; set; }
 
         [Option('n', "needsCwdResolve", Default = true, Required = false, HelpText = "Set this property to true if your project includes external resource files, such as .csv, .png, etc, to resolve the directory of these files at runtime.")]
-        public bool NeedsCurrentWorkingDirectoryResolve { get; set; }
+        public bool NeedsCurrentWorkingDirectoryResolve { get; set; } = true;
 
         [Option('j', "no-needsCwdResolve", Default = false, Required = false, HelpText = "Set this property to true if your project doesn't include external resource files, such as .csv, .png, etc, to resolve the directory of these files at runtime.")]
         public bool NoNeedsCurrentWorkingDirectoryResolve { get; set; }
 
         [Option('u', "uiCultureCode", Default = "", Required = false, HelpText = "UI culture code used to localize compiler messages.")]
-        public string UICultureCode { get; set; }
+        public string UICultureCode { get; set; } = "";
 
         [Option('r', "rootCategory", Default = null, Required = false, HelpText = "The root category of all the activities.")]
         public string ActivitiesRootCategory { get; set; }
 
         [Option('L', "expressionLanguage", Default = "VB", Required = false, HelpText = "The language in which the expressions are written. Supported values: C#, VB")]
-        public string ExpressionLanguage { get; set; }
+        public string ExpressionLanguage { get; set; } = "VB";
 
         [Option('C', "compileExpressions", Default = true , Required = false, HelpText = "True to compile ahead of time the expressions from activities.")]
-        public bool CompileExpressions { get; set; }
+        public bool CompileExpressions { get; set; } = true;
 
         [Option('m', "embedMapperFunction", Default = false, Required = false, HelpText = "Embed mapper function in the output assembly for Activity retrieval.")]
         public bool EmbedMapperFunction { get; set; }
@@ -58,7 +59,7 @@ namespace UiPath.ActivityCompiler.CommandLine.Options
         public bool ReadyToRun { get; set; }
 
         [Option('f', "contentFolderRelativePath", Default = "", Required = false, HelpText = "Content folder relative path for libraries.")]
-        public string ContentFolderRelativePath { get; set; }
+        public string ContentFolderRelativePath { get; set; } = "";
         
         [Option('z', "enableRunInIsolationWorkflows", Default = false, Required = false, HelpText = "If enabled, it will enable special processing for InvokeWorkflow. Used for legacy projects.")]
         public bool EnableRunInIsolationWorkflows { get; set; }
