@@ -11,6 +11,9 @@ namespace UiPath.ActivityCompiler.CompilerV2
         public string FullName => Namespace + "." + Name;
         public string Category { get; init; }
         public bool IsPrivate { get; init; }
+
+        /// <summary>The namespaces the workflow's expressions import (TextExpression.NamespacesForImplementation).</summary>
+        public List<string> Usings { get; init; }
         public List<WorkflowArgument> Arguments { get; } = new();
     }
 

@@ -33,6 +33,9 @@ namespace UiPath.ActivityCompiler.CompilerV2
                 Category = options.ActivitiesRootCategory ?? options.LibraryName,
                 IsPrivate = (options.PrivateActivities ?? Enumerable.Empty<string>())
                     .Any(p => string.Equals(NormalizePath(p), NormalizePath(document.DocumentPath), StringComparison.OrdinalIgnoreCase)),
+                Usings = root.ChildNodes.OfType<XmlElement>().Where(e => e.LocalName == "TextExpression.NamespacesForImplementation")
+                    .SelectMany(e => e.GetElementsByTagName("*").OfType<XmlElement>()).Where(e => e.FirstChild is XmlText)
+                    .Select(e => e.InnerText.Trim()).Where(n => n.Length > 0).Distinct().ToList(),
             };
 
             var members = root.ChildNodes.OfType<XmlElement>()
@@ -57,8 +60,9 @@ namespace UiPath.ActivityCompiler.CompilerV2
             var source = new StringBuilder()
                 .AppendLine($"// Generated from {workflow.DocumentPath}")
                 .AppendLine($"namespace {workflow.Namespace}")
-                .AppendLine("{")
-                .AppendLine($"    [global::System.ComponentModel.Category({Literal(workflow.Category)})]")
+                .AppendLine("{");
+            workflow.Usings.ForEach(u => source.AppendLine($"    using {u};"));
+            source.AppendLine($"    [global::System.ComponentModel.Category({Literal(workflow.Category)})]")
                 .AppendLine($"    {(workflow.IsPrivate ? "internal" : "public")} class {workflow.Name}")
                 .AppendLine("    {");
             foreach (var argument in workflow.Arguments)
