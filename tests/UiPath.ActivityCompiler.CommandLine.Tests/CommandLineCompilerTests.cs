@@ -26,7 +26,7 @@ public sealed class CommandLineCompilerTests : IDisposable
         """;
 
     private const string HelperXaml = """
-        <Activity x:Class="Helper" xmlns="http://schemas.microsoft.com/netfx/2009/xaml/activities"
+        <Activity x:Class="Helper" this:Helper.io_Total="[1.5 * 2]" xmlns:this="clr-namespace:" xmlns="http://schemas.microsoft.com/netfx/2009/xaml/activities"
           xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
           <x:Members>
             <x:Property Name="io_Total" Type="InOutArgument(x:Double)" />
@@ -70,11 +70,12 @@ public sealed class CommandLineCompilerTests : IDisposable
     [Fact]
     public void Studio_CompilesFromOptionsFileWithJsonLogLines()
     {
-        // Lists left out of the file (WorkflowsToCompile, OutOfBandReferences, ...) must not stop the run.
+        // Lists left out of the file (WorkflowsToCompile, OutOfBandReferences, ...) must not stop the run, and
+        // left-out options keep the command line's defaults (CompileExpressions: the C# default is compiled).
         var optionsFile = Path.Combine(_root, "options.json");
         File.WriteAllText(optionsFile, $$"""
             { "LibraryName": "{{_library}}", "ProjectDirectory": {{Json(_project)}}, "OutputFolder": {{Json(_output)}},
-              "Version": "2.0.0", "MapperEntries": [ "Main.xaml" ] }
+              "Version": "2.0.0", "MapperEntries": [ "Sub/Helper.xaml" ], "ExpressionLanguage": "C#" }
             """);
 
         Logger.LogJsonMessages = true;
@@ -90,7 +91,8 @@ public sealed class CommandLineCompilerTests : IDisposable
             Logger.LogJsonMessages = false;
         }
 
-        Assert.Equal(new Version(2, 0, 0, 0), Load(_library).GetName().Version);
+        var helper = Load(_library).GetType($"{_library}.Helper")!;
+        Assert.Equal(3.0, helper.GetProperty("io_Total")!.GetValue(Activator.CreateInstance(helper)));
     }
 
     [Fact]
