@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using Newtonsoft.Json.Linq;
 using UiPath.Analyzer.Shared;
@@ -7,6 +8,9 @@ using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Analyzer.Rules;
 using UiPath.Studio.App.ServiceLocator;
 using UiPath.Studio.Contracts;
+using UiPath.Studio.DataBaseServer.Shared.Interfaces;
+using UiPath.Studio.DataBaseServer.Shared.Models.Base;
+using UiPath.Studio.DataBaseServer.Shared.Models.JobArgs;
 using UiPath.Studio.Ipc.Shared;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -21,6 +25,7 @@ public sealed class AnalyzerTests : IDisposable
     private readonly string _appData = Directory.CreateTempSubdirectory("analyzer").FullName;
     private readonly string _previousAppData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
     private readonly List<IServiceLocator> _locators = [];
+    private readonly List<AnalyzerClient> _clients = [];
 
     public AnalyzerTests() => Environment.SetEnvironmentVariable("XDG_DATA_HOME", _appData);
 
@@ -28,6 +33,7 @@ public sealed class AnalyzerTests : IDisposable
 
     public void Dispose()
     {
+        _clients.ForEach(c => c.Dispose());
         _locators.ForEach(l => l.Dispose());
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousAppData);
         Directory.Delete(_appData, true);
@@ -39,7 +45,7 @@ public sealed class AnalyzerTests : IDisposable
         var development = Print("-g");
         var business = Print("-g", "-k", "Business");
 
-        Assert.Equal(["SA-DBP-001", "SA-DBP-002"], Ids(development, "Rules"));
+        Assert.Equal(["SA-DBP-001", "SA-DBP-002", "SA-PRJ-002"], Ids(development, "Rules"));
         Assert.Equal(["SA-ANA-001"], Ids(development, "Counters"));
         Assert.Equal(["SA-DBP-002", "SA-PRJ-001"], Ids(business, "Rules"));
         Assert.Empty(Ids(business, "Counters"));
@@ -55,14 +61,40 @@ public sealed class AnalyzerTests : IDisposable
     [Fact]
     public async Task ServiceAnswersTheHandshakeOnItsPipe()
     {
-        var analyzer = Register().ResolveType<IIpcServer>();
-        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
-        _ = analyzer.RunServer(endpoint);
-        using var client = new AnalyzerClient();
-
-        var proxy = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        var proxy = await Connect();
 
         Assert.True(await proxy.Handshake(new UiPath.Ipc.Message<HandshakeArgs>(new HandshakeArgs { ParentProcessId = Environment.ProcessId })));
+    }
+
+    [Fact]
+    public async Task ValidationReportsTheExpressionThatDoesNotParseWithItsActivity()
+    {
+        var proxy = await Connect();
+        var project = Project(("Main.xaml", "[\"Hello\"]"), ("Broken.xaml", "[\"Total: \" + (1 + ]"));
+
+        Assert.True(await proxy.ValidateProject(project));
+
+        Assert.False(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        var message = Assert.Single(_callback.Messages);
+        Assert.Equal((project.Files[1].Path, "1.1.1", TraceLevel.Error), (message.FilePath, message.ActivityId.PlatformId, message.ErrorSeverity));
+        Assert.Contains("Log", message.Description);
+        Assert.Equal(project.Files.Select(f => f.Path).Order(), _callback.CompletedItems.Select(i => i.Path).Order());
+    }
+
+    [Fact]
+    public async Task ProjectDefinitionGetsTheProjectSummaryRulesAfterACancelledRun()
+    {
+        var proxy = await Connect();
+        var project = Project(("Main.xaml", "[\"Hello\"]"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+        await proxy.CancelAll();
+
+        Assert.True(await proxy.AnalyzeProjectDefinition(project));
+
+        Assert.True(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        var message = Assert.Single(_callback.Messages);
+        Assert.Equal(("SA-PRJ-002", TraceLevel.Info, null), (message.ErrorCode, message.ErrorSeverity, message.FilePath));
+        Assert.Equal(project.Path, Assert.Single(_callback.CompletedItems).Path);
     }
 
     [Fact]
@@ -73,7 +105,7 @@ public sealed class AnalyzerTests : IDisposable
         await analyzer.LoadAssembliesAndConfiguration([], "Development", false);
         var entries = await analyzer.GetRules();
 
-        Assert.Equal(["SA-DBP-001:Activity:True", "SA-DBP-002:Workflow:True", "SA-ANA-001:Activity:False"], entries.Select(e => $"{e.Id}:{e.Scope}:{e.IsRule}"));
+        Assert.Equal(["SA-DBP-001:Activity:True", "SA-DBP-002:Workflow:True", "SA-PRJ-002:Project:True", "SA-ANA-001:Activity:False"], entries.Select(e => $"{e.Id}:{e.Scope}:{e.IsRule}"));
         var parameter = Assert.Single(entries.Single(e => e.Id == "SA-DBP-002").Parameters);
         Assert.Equal(("MaxArguments", "10"), (parameter.Key, parameter.DefaultValue));
     }
@@ -108,6 +140,98 @@ public sealed class AnalyzerTests : IDisposable
         Assert.Single(rules.GetActiveRules<IWorkflowModel>(null));
     }
 
+    [Fact]
+    public async Task AnalyzesTheDatabaseServersModelsAndReplaysUnchangedFilesFromTheCache()
+    {
+        var database = await StartDataBaseServer();
+        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
+        _ = Task.Run(() => Program.MainAsync(["--endpoint", endpoint, "--database", database]));
+        var client = new AnalyzerClient(_callback);
+        _clients.Add(client);
+        var proxy = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        var project = Project(("Main.xaml", "[\"Hello\"]"), ("Broken.xaml", "[\"Hello\"]"));
+        File.WriteAllText(project.Files[1].Path, File.ReadAllText(project.Files[1].Path).Replace("<Sequence>", "<Sequence><NoSuchActivity />"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+
+        var first = await Analyze(proxy, project);
+        await proxy.CancelAll();
+        var second = await Analyze(proxy, project);
+
+        Assert.Contains((project.Files[0].Path, "SA-DBP-001", TraceLevel.Warning), first);
+        Assert.Contains((project.Files[1].Path, null, TraceLevel.Error), first);
+        Assert.Equal(first.Order(), second.Order());
+    }
+
+    [Fact]
+    public async Task ProjectAnalysisAddsTheProjectRulesToTheFilesMessages()
+    {
+        var database = await StartDataBaseServer();
+        var locator = Register();
+        await locator.ResolveType<IDataBaseAdapter>().ConnectToServer(database, "Tests");
+        var proxy = await Connect(locator);
+        var project = Project(("Main.xaml", "[\"Hello\"]"));
+        await proxy.LoadAssembliesAndConfiguration([], "Development", false);
+
+        Assert.True(await proxy.AnalyzeProject(project));
+
+        Assert.True(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.Contains(("SA-PRJ-002", null), _callback.Messages.Select(m => (m.ErrorCode, m.FilePath)));
+        Assert.Contains(("SA-DBP-001", project.Files[0].Path), _callback.Messages.Select(m => (m.ErrorCode, m.FilePath)));
+        Assert.Equal([project.Files[0].Path, project.Path], _callback.CompletedItems.Select(i => i.Path).Order());
+    }
+
+    private async Task<List<(string, string, TraceLevel)>> Analyze(IWorkflowAnalyzer proxy, ProjectWorkItem project)
+    {
+        _callback.Reset();
+        Assert.True(await proxy.AnalyzeFiles(project));
+        Assert.False(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.Equal(project.Files.Select(f => f.Path).Order(), _callback.CompletedItems.Select(i => i.Path).Order());
+        return _callback.Messages.Select(m => (m.FilePath, m.ErrorCode, m.ErrorSeverity)).ToList();
+    }
+
+    /// <summary>The database server on a pipe of the test's own, with the test's folder as its project.</summary>
+    private async Task<string> StartDataBaseServer()
+    {
+        var endpoint = "AnalyzerTests-db-" + Guid.NewGuid().ToString("N");
+        var locator = ServiceLocator.New();
+        _locators.Add(locator);
+        DataBaseServer.ServiceRegistry.Register(locator);
+        _ = locator.ResolveType<IIpcServer>().RunServer(endpoint);
+        var init = new DataBaseInit();
+        using var client = new DataBaseClient(init);
+        var server = await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+        await server.Init(Guid.NewGuid(), new DataBaseServerInitArgs { ProjectFolder = _appData, UiCultureName = "en-US" });
+        await init.Done.Task.WaitAsync(TimeSpan.FromSeconds(30));
+        return endpoint;
+    }
+
+    private Callback _callback = new();
+
+    private async Task<IWorkflowAnalyzer> Connect(IServiceLocator locator = null)
+    {
+        var endpoint = "AnalyzerTests-" + Guid.NewGuid().ToString("N");
+        _ = (locator ?? Register()).ResolveType<IIpcServer>().RunServer(endpoint);
+        var client = new AnalyzerClient(_callback);
+        _clients.Add(client);
+        return await client.CreateProxy(endpoint, exeLocation: null, ownsServerInstance: false);
+    }
+
+    /// <summary>A project "Demo Project" with one workflow per (file, expression): a sequence whose WriteLine writes the expression.</summary>
+    private ProjectWorkItem Project(params (string File, string Expression)[] workflows)
+    {
+        var files = workflows.Select(w =>
+        {
+            var path = Path.Combine(_appData, w.File);
+            File.WriteAllText(path, $"""
+                <Activity x:Class="{Path.GetFileNameWithoutExtension(w.File)}" xmlns="http://schemas.microsoft.com/netfx/2009/xaml/activities" xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
+                  <Sequence><WriteLine DisplayName="Log" Text="{System.Security.SecurityElement.Escape(w.Expression)}" /></Sequence>
+                </Activity>
+                """);
+            return new WorkItem { Path = path };
+        });
+        return new ProjectWorkItem { Path = Path.Combine(_appData, "project.json"), Directory = _appData, DisplayName = "Demo Project", Files = files.ToArray() };
+    }
+
     private IServiceLocator Register()
     {
         var locator = ServiceLocator.New();
@@ -131,20 +255,63 @@ public sealed class AnalyzerTests : IDisposable
     private static string[] Ids(JObject config, string list)
         => config["EmbeddedRulesConfig"][list].Select(e => e.Value<string>("Id")).ToArray();
 
-    private sealed class AnalyzerClient() : IpcFactoryBase<IWorkflowAnalyzer, IWorkflowAnalyzerCallback>("Tests", new Callback(), null, null)
+    private sealed class AnalyzerClient(Callback callback) : IpcFactoryBase<IWorkflowAnalyzer, IWorkflowAnalyzerCallback>("Tests", callback, null, null)
     {
         protected override string AppName => "UiPath.Studio.Analyzer";
 
         protected override string FormatArguments(string endpoint) => $"--endpoint {endpoint}";
     }
 
+    /// <summary>The client's side: keeps the messages and completed items, and the end of the work.</summary>
     private sealed class Callback : IWorkflowAnalyzerCallback
     {
-        public Task<bool> SendMessage(AnalyzerMessage message) => Task.FromResult(true);
-        public Task<bool> SendMessages(AnalyzerMessage[] messages) => Task.FromResult(true);
+        public ConcurrentQueue<AnalyzerMessage> Messages { get; private set; } = new();
+        public ConcurrentQueue<WorkItem> CompletedItems { get; private set; } = new();
+        public TaskCompletionSource<bool> Completed { get; private set; } = new();
+
+        public void Reset() => (Messages, CompletedItems, Completed) = (new(), new(), new());
+
+        public Task<bool> SendMessage(AnalyzerMessage message) => SendMessages([message]);
+
+        public Task<bool> SendMessages(AnalyzerMessage[] messages)
+        {
+            messages.ToList().ForEach(Messages.Enqueue);
+            return Task.FromResult(true);
+        }
+
         public Task<bool> SendMetadataMessage(AnalyzerMetadataMessage message) => Task.FromResult(true);
         public Task<bool> SendMetadataMessages(AnalyzerMetadataMessage[] messages) => Task.FromResult(true);
-        public Task JobCompleted(WorkItem item) => Task.CompletedTask;
-        public Task WorkCompleted(bool isValid) => Task.CompletedTask;
+
+        public Task JobCompleted(WorkItem item)
+        {
+            CompletedItems.Enqueue(item);
+            return Task.CompletedTask;
+        }
+
+        public Task WorkCompleted(bool isValid)
+        {
+            Completed.TrySetResult(isValid);
+            return Task.CompletedTask;
+        }
+    }
+
+    private sealed class DataBaseClient(IDataBaseIpcCallback callback) : IpcFactoryBase<IDataBaseIpcService, IDataBaseIpcCallback>("Tests", callback, null, null)
+    {
+        protected override string AppName => "UiPath.Studio.DataBaseServer";
+
+        protected override string FormatArguments(string endpoint) => $"--endpoint {endpoint}";
+    }
+
+    /// <summary>The designer's side of the database server while it opens the project.</summary>
+    private sealed class DataBaseInit : IDataBaseIpcCallback
+    {
+        public TaskCompletionSource Done { get; } = new();
+        public Task OnJobCompleted(Guid jobId) => Task.FromResult(Done.TrySetResult());
+        public Task OnJobCanceled(Guid jobId) => Task.FromResult(Done.TrySetCanceled());
+        public Task OnJobException(Guid jobId, Exception exception) => Task.FromResult(Done.TrySetException(exception));
+        public Task OnJobProgress(Guid jobId, JobProgress progress) => Task.CompletedTask;
+        public Task<DataBaseSerializationMode> GetSerializationMode() => Task.FromResult(DataBaseSerializationMode.None);
+        public Task OnPartialResultsAvailable(Guid jobId, object[] results) => Task.CompletedTask;
+        public Task OnPartialResultsAvailableSerialized(Guid jobId, byte[] results) => Task.CompletedTask;
     }
 }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using CommandLine;
+using NLog;
 using System.Windows;
 using Microsoft.CodeAnalysis;
 using UiPath.Studio.Analyzer.Configuration;
@@ -56,7 +57,7 @@ namespace UiPath.Studio.Analyzer
             StudioLogManager.Initialize(typeof(Program).Assembly.GetName().Name);
 
             var printOptions = new AnalyzerPrintOptions();
-            Parser.Default.ParseArguments<AnalyzerPrintOptions>(args)
+            new Parser(s => s.IgnoreUnknownArguments = true).ParseArguments<AnalyzerPrintOptions>(args)
                 .WithParsed(a => printOptions = a);
 
             if (printOptions.PrintGovernedRules)
