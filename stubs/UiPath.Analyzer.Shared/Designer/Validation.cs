@@ -2,6 +2,7 @@
 // a loaded workflow (its expressions parse), and the project-template mapper the analyzer only registers.
 using System.Activities;
 using System.Activities.Expressions;
+using System.Activities.Presentation;
 using System.Activities.Validation;
 using Microsoft.CodeAnalysis;
 using System.Reflection;
@@ -34,7 +35,8 @@ namespace UiPath.Studio.Workflow.Shared.Validation
 
     /// <summary>
     /// Checks that each expression of a loaded workflow parses in its language (VB or C#); an error names the activity
-    /// that holds the expression. A tree whose metadata cannot be built is one error.
+    /// that holds the expression by its id reference (its position id when it has none). A tree whose metadata cannot
+    /// be built is one error.
     /// </summary>
     public sealed class LightValidationService : ILightValidationService
     {
@@ -54,7 +56,7 @@ namespace UiPath.Studio.Workflow.Shared.Validation
                     var syntaxError = Parse(text).GetDiagnostics().FirstOrDefault(d => d.Severity == DiagnosticSeverity.Error);
                     if (syntaxError != null)
                     {
-                        var error = new ValidationError($"{owner.DisplayName}: {syntaxError.GetMessage()} in '{text.ExpressionText}'") { Id = owner.Id, Source = owner };
+                        var error = new ValidationError($"{owner.DisplayName}: {syntaxError.GetMessage()} in '{text.ExpressionText}'") { Id = WorkflowViewState.GetIdRef(owner) ?? owner.Id, Source = owner };
                         errors.Add(_errorSourceFactory.CreateErrorSource(error, filePath));
                     }
                 }
