@@ -16,7 +16,7 @@ namespace UiPath.Studio.DataBaseServer.Tests;
 
 // The server's jobs, served by its own registry on a pipe of the test's own, on a project folder made in a
 // temporary folder; the client side is the transport's proxy with a recording callback.
-public sealed class DataBaseServerTests : IDisposable
+public sealed partial class DataBaseServerTests : IDisposable
 {
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
     private readonly string _project = Directory.CreateTempSubdirectory("database-server").FullName;
@@ -99,19 +99,6 @@ public sealed class DataBaseServerTests : IDisposable
         await server.Query(next, new DummyQueryArgs { Workflows = ["e.xaml"] });
         Assert.Equal(next, await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted)));
         Assert.DoesNotContain(_callback.Calls, c => c.Name == nameof(IDataBaseIpcCallback.OnJobCompleted) && Equals(c.Args, jobId));
-    }
-
-    [Fact]
-    public async Task AQueryThatCannotStartIsCanceledAndLeavesNoActiveJob()
-    {
-        var server = await StartAndInit();
-        var jobId = Guid.NewGuid();
-
-        var error = await Assert.ThrowsAsync<RemoteException>(() => server.Query(jobId, new QueryFileHashArgs { Workflows = ["a.xaml"] }));
-
-        Assert.Equal(typeof(NotImplementedException).FullName, error.Type);
-        Assert.Equal(jobId, await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCanceled)));
-        Assert.True(await server.PauseDatabaseAccess().WaitAsync(Timeout));
     }
 
     [Fact]
