@@ -85,15 +85,11 @@ public sealed class ActivityPreprocessorTests : IDisposable
     }
 
     [Fact]
-    public void ATemplateWithoutPlaceholderOrInAnotherLanguageFails()
+    public void ATemplateWithoutPlaceholderFails()
     {
         Write("NoPlaceholder.xaml", Workflow("NoPlaceholder", "C#", "", "", "<Sequence />"));
         Assert.Equal(-1, Run(Options(merge: """{ "WorkflowFilePath": "Main.xaml", "TemplateFilePath": "NoPlaceholder.xaml" }""")));
         Assert.Contains("The execution template NoPlaceholder.xaml has no WorkflowPlaceholder element", _output.ToString());
-
-        Write("VbTemplate.xaml", Workflow("VbTemplate", "VB", "", "", "<WorkflowPlaceholder />"));
-        Assert.Equal(-1, Run(Options(merge: """{ "WorkflowFilePath": "Main.xaml", "TemplateFilePath": "VbTemplate.xaml" }""")));
-        Assert.Contains("The execution template VbTemplate.xaml is written in VB, but the project's expressions are in C#.", _output.ToString());
         Assert.False(Directory.Exists(Path.Combine(_project, ".templates")));
     }
 

@@ -20,7 +20,6 @@ internal static class Resources
     internal static string MergeRequest_NoTemplate => ResourceManager.GetString(nameof(MergeRequest_NoTemplate), Culture);
 
     /// <summary>The execution template {0} is written in {1}, but the project's expressions are in {2}.</summary>
-    internal static string MergeRequest_TemplateLanguageMismatch => ResourceManager.GetString(nameof(MergeRequest_TemplateLanguageMismatch), Culture);
 
     /// <summary>The execution template {0} has no {1} element to put the workflow in.</summary>
     internal static string TemplatedWorkflowBuilder_NoPlaceholder => ResourceManager.GetString(nameof(TemplatedWorkflowBuilder_NoPlaceholder), Culture);
