@@ -91,7 +91,7 @@ namespace UiPath.Studio.Analyzer.Rules.Configuration;
                 return;
             }
 
-            var appDataDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            var appDataDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             var ruleConfigDirectory = _fileSystem.Path.Combine(appDataDirectory, RuleFolderName);
 
             if (!_fileSystem.Directory.Exists(ruleConfigDirectory))
