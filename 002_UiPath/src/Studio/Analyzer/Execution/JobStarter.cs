@@ -107,8 +107,15 @@ internal sealed class JobStarter : IJobStarter
 
     private void Start(WorkItem workItem, ITicket ticket, IProcessingJob job)
     {
+        var cancellationToken = ticket.CancellationToken;
         ticket.WaitAsync().ContinueWith(async _ =>
         {
+            // a cancelled run's tickets count in no later run
+            if (cancellationToken.IsCancellationRequested)
+            {
+                return;
+            }
+
             await _callback.JobCompleted(workItem);
             _jobRunner.DecrementNumberOfJobs();
         }, TaskScheduler.Default);

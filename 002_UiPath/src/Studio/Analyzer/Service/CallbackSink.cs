@@ -135,7 +135,7 @@ namespace UiPath.Studio.Analyzer.Service
             return Task.FromResult(true);
         }
 
-        private void AddWorkItem(Action action) => _taskFactory.StartNew(action, CancellationToken);
+        private void AddWorkItem(Action action) => _taskFactory.StartNew(action);
 
         public void Dispose()
         {
