@@ -5,9 +5,9 @@ using UiPath.Studio.Activities.Api.Analyzer;
 using UiPath.Studio.Activities.Api.Analyzer.Rules;
 using UiPath.Studio.Analyzer.Models;
 
-namespace SampleActivities;
+namespace UiPath.Core.Activities.Analyzer;
 
-public sealed class SampleRulesRegistration : IRegisterAnalyzerConfiguration
+public sealed class RulesRegistration : IRegisterAnalyzerConfiguration
 {
     public void Initialize(IAnalyzerConfigurationService workflowAnalyzerConfigService)
     {
