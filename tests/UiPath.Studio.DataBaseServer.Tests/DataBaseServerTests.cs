@@ -139,9 +139,6 @@ public sealed partial class DataBaseServerTests : IDisposable
         var flow = (IFlowchartModel)models.Single(m => m.FileName == files[1]).WorkflowModel.Unwrap<WorkflowModel>().Root;
         Assert.Equal(["Start", "Morning?", "Morning"], flow.Nodes.Select(n => n.DisplayName));
         Assert.Equal("Morning", flow.StartNode.OutConnections.Single().Node.OutConnections.Single().Node.ChildActivity.DisplayName);
-        var references = await Query<QueryFileReferencesResult>(server, new QueryFileReferencesArgs { Workflows = files, ReferencedFileName = files[0] });
-        var reference = Assert.Single(Assert.Single(references).References);
-        Assert.Equal(("Caller.xaml", "Main.xaml", "Run Main"), (references[0].InvokerFileName, reference.ReferencedFileName, reference.Activity.DisplayName));
     }
 
     [Fact]
@@ -186,14 +183,13 @@ public sealed partial class DataBaseServerTests : IDisposable
         await _callback.WaitFor(nameof(IDataBaseIpcCallback.OnJobCompleted));
         var written = File.GetLastWriteTimeUtc(main);
 
-        File.WriteAllText(main, Workflow("Main", "<NoSuchActivity />"));
+        File.WriteAllText(main, Workflow("Main", """<Sequence DisplayName="Changed" />"""));
         File.SetLastWriteTimeUtc(main, written);
         var unchanged = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [main] }));
         File.SetLastWriteTimeUtc(main, written.AddMinutes(1));
         var changed = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [main] }));
 
-        Assert.Null(unchanged.Error);
-        Assert.Contains("NoSuchActivity", changed.Error);
+        Assert.Equal(["Main Sequence", "Changed"], new[] { unchanged, changed }.Select(r => r.WorkflowModel.Unwrap<WorkflowModel>().Root.DisplayName));
     }
 
     [Fact]

@@ -24,13 +24,12 @@ public sealed class DataBaseServerAdapter : IDataBaseAdapter, IDataBaseService, 
 
     public async Task<IReadOnlyCollection<T>> Query<T>(DataBaseParseArgs args, CancellationToken ct = default)
     {
-        var service = _service ?? throw new InvalidOperationException("The database server is not connected.");
         var jobId = Guid.NewGuid();
         var job = _jobs[jobId] = new QueryJob();
         try
         {
-            using var cancellation = ct.Register(() => service.Cancel(jobId));
-            await service.Query(jobId, args);
+            using var cancellation = ct.Register(() => _service.Cancel(jobId));
+            await _service.Query(jobId, args);
             await job.Done.Task.WaitAsync(ct);
             return job.Results.OfType<T>().ToList();
         }

@@ -109,7 +109,7 @@ namespace UiPath.Studio.DataBaseServer.Services
             {
                 using (dispose)
                 {
-                    if (beforeJobDispose != null) dispose.CancellationTokenSource.Cancel();
+                    dispose.CancellationTokenSource.Cancel();
                     beforeJobDispose?.Invoke(dispose);
                 }
                 

@@ -3,10 +3,4 @@ namespace UiPath.Studio.App.Logging;
 
 public enum LogLevel
 {
-    Trace,
-    Debug,
-    Info,
-    Warn,
-    Error,
-    Fatal,
 }

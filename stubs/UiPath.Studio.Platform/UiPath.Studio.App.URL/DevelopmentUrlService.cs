@@ -5,8 +5,7 @@ namespace UiPath.Studio.App.URL;
 
 public sealed class DevelopmentUrlService : IUrlService
 {
-    /// <summary>The documentation site's root; the designer points it at its own site.</summary>
-    public static string DocumentationRoot { get; set; } = "https://docs.invalid/analyzer";
+    private const string DocumentationRoot = "https://docs.invalid/analyzer";
 
     public string GetRulesHelpUrl(Version version, string ruleId) => $"{DocumentationRoot}/{version.Major}.{version.Minor}/rules/{ruleId?.ToLowerInvariant()}";
 

@@ -6,5 +6,4 @@ public enum SearchableVariableType
     LocalVariable,
     GlobalVariable,
     GlobalConstant,
-    Constant,
 }

@@ -3,8 +3,5 @@ namespace UiPath.Studio.Models;
 
 public enum LogLevel
 {
-    Trace,
     Info,
-    Warning,
-    Error,
 }

@@ -10,15 +10,5 @@ public sealed class RedirectingOutputLoggerService : IOutputLoggerService
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-    public void Log(LogEventArgs e)
-    {
-        var level = e.Level switch
-        {
-            Models.LogLevel.Error => NLog.LogLevel.Error,
-            Models.LogLevel.Warning => NLog.LogLevel.Warn,
-            Models.LogLevel.Trace => NLog.LogLevel.Trace,
-            _ => NLog.LogLevel.Info,
-        };
-        Logger.Log(level, e.Message);
-    }
+    public void Log(LogEventArgs e) => Logger.Info(e.Message);
 }
