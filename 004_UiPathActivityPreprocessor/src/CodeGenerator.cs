@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System.IO.Abstractions;
 using System.Linq;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Xml;
 using UiPath.ActivityPreprocessor.Interfaces;
 using UiPath.ActivityPreprocessor.Properties;
+using UiPath.ActivityCompiler.Utils;
 using UiPath.Studio.CodedWorkflow.Shared.Models;
 using UiPath.Studio.CodedWorkflow.Shared.Utils;
 using UiPath.WorkflowProcessor.Common.Logging;
@@ -21,10 +21,6 @@ namespace UiPath.ActivityPreprocessor;
 public class CodeGenerator : ICodeGenerator
 {
     public const string GeneratedCodeFolder = ".codegen";
-
-    private const string XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
-    private const string ActivitiesNamespace = "http://schemas.microsoft.com/netfx/2009/xaml/activities";
-    private static readonly Regex ArgumentType = new(@"^(In|Out|InOut)Argument\((.*)\)$");
 
     private readonly IFileSystem _fileSystem;
 
@@ -51,9 +47,9 @@ public class CodeGenerator : ICodeGenerator
 
     private static string GenerateClass(XmlElement root, string workflowPath, string @namespace, string className)
     {
-        var arguments = (root["Members", XamlNamespace]?.ChildNodes.OfType<XmlElement>() ?? Enumerable.Empty<XmlElement>())
-            .Select(p => (Name: p.GetAttribute("Name"), Match: ArgumentType.Match(p.GetAttribute("Type")), Type: p.GetAttribute("Type")))
-            .Select(a => (a.Name, Direction: a.Match.Success ? a.Match.Groups[1].Value : null, Type: ToCSharpType(a.Match.Success ? a.Match.Groups[2].Value : a.Type, root)))
+        var arguments = (root["Members", XamlTypeNames.XamlNamespace]?.ChildNodes.OfType<XmlElement>() ?? Enumerable.Empty<XmlElement>())
+            .Select(p => (Name: p.GetAttribute("Name"), Argument: XamlTypeNames.ReadArgumentType(p.GetAttribute("Type"))))
+            .Select(a => (a.Name, a.Argument.Direction, Type: XamlTypeNames.ToCSharp(a.Argument.ValueType, root)))
             .ToList();
 
         var code = new StringBuilder();
@@ -83,51 +79,5 @@ public class CodeGenerator : ICodeGenerator
         code.AppendLine("    }");
         code.AppendLine("}");
         return code.ToString();
-    }
-
-    // A XAML type name ("x:String", "scg:List(x:String)", "s:Int32[]") as a C# type, its prefixes read from the workflow's root.
-    private static string ToCSharpType(string xamlType, XmlElement root)
-    {
-        xamlType = xamlType.Trim();
-        if (xamlType.EndsWith("[]"))
-        {
-            return ToCSharpType(xamlType[..^2], root) + "[]";
-        }
-
-        var open = xamlType.IndexOf('(');
-        var name = open < 0 ? xamlType : xamlType[..open];
-        var colon = name.IndexOf(':');
-        var xmlns = root.GetNamespaceOfPrefix(colon < 0 ? string.Empty : name[..colon]);
-        var clrNamespace = xmlns switch
-        {
-            XamlNamespace => "System",
-            ActivitiesNamespace => "System.Activities",
-            _ when xmlns.StartsWith("clr-namespace:") => xmlns["clr-namespace:".Length..].Split(';')[0],
-            _ => null,
-        };
-        var fullName = "global::" + (clrNamespace == null ? string.Empty : clrNamespace + ".") + name[(colon + 1)..];
-        if (open < 0)
-        {
-            return fullName;
-        }
-
-        return $"{fullName}<{string.Join(", ", SplitTypeArguments(xamlType[(open + 1)..^1]).Select(t => ToCSharpType(t, root)))}>";
-    }
-
-    private static IEnumerable<string> SplitTypeArguments(string text)
-    {
-        var depth = 0;
-        var start = 0;
-        for (var i = 0; i < text.Length; i++)
-        {
-            depth += text[i] == '(' ? 1 : text[i] == ')' ? -1 : 0;
-            if (text[i] == ',' && depth == 0)
-            {
-                yield return text[start..i];
-                start = i + 1;
-            }
-        }
-
-        yield return text[start..];
     }
 }

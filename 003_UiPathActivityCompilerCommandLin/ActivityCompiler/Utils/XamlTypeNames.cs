@@ -11,6 +11,7 @@ namespace UiPath.ActivityCompiler.Utils
     public static class XamlTypeNames
     {
         public const string XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
+        private const string ActivitiesNamespace = "http://schemas.microsoft.com/netfx/2009/xaml/activities";
         private const string ClrNamespacePrefix = "clr-namespace:";
         private static readonly string[] ArgumentKinds = { "InArgument", "OutArgument", "InOutArgument" };
 
@@ -56,6 +57,11 @@ namespace UiPath.ActivityCompiler.Utils
             if (uri == XamlNamespace)
             {
                 return "global::System." + localName;
+            }
+
+            if (uri == ActivitiesNamespace)
+            {
+                return "global::System.Activities." + localName;
             }
 
             if (uri.StartsWith(ClrNamespacePrefix))
