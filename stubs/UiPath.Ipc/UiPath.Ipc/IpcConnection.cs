@@ -124,8 +124,8 @@ public sealed class IpcConnection : IClient, IDisposable
             if (_pendingCalls.TryRemove(id, out var pending) && pending.TrySetCanceled(ct))
                 _ = Send(new JObject { ["k"] = "c", ["id"] = id });
         });
-        await Send(new JObject { ["k"] = "q", ["id"] = id, ["m"] = method, ["a"] = new JArray(args) });
-        return await reply.Task;
+        await Send(new JObject { ["k"] = "q", ["id"] = id, ["m"] = method, ["a"] = new JArray(args) }).ConfigureAwait(false);
+        return await reply.Task.ConfigureAwait(false);
     }
 
     public void Dispose()
@@ -203,11 +203,11 @@ public sealed class IpcConnection : IClient, IDisposable
     private async Task Send(JObject message)
     {
         var line = message.ToString(Formatting.None);
-        await _writeLock.WaitAsync();
+        await _writeLock.WaitAsync().ConfigureAwait(false);
         try
         {
-            await _writer.WriteLineAsync(line);
-            await _writer.FlushAsync();
+            await _writer.WriteLineAsync(line).ConfigureAwait(false);
+            await _writer.FlushAsync().ConfigureAwait(false);
         }
         finally
         {
@@ -258,7 +258,7 @@ public class IpcProxy : DispatchProxy
 
     private static async Task<T> ResultOf<T>(Task<JToken> call)
     {
-        var result = await call;
+        var result = await call.ConfigureAwait(false);
         return result is null or { Type: JTokenType.Null } ? default : result.ToObject<T>(IpcConnection.Serializer);
     }
 }
