@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Reflection;
 using UiPath.Ipc;
 using UiPath.Project;
@@ -89,7 +90,12 @@ public sealed class AssemblyCompilerHostTests : IDisposable
         Assert.Equal([Path.Combine(_project, ".local", "GeneratedAssemblies", "Greeter.CodedWorkflows.dll")], generated);
         Assert.True(File.Exists(generated.Single()));
         Assert.Equal(["Coded workflows"], _progress);
+        Assert.All(HostProcesses(), host => Assert.True(host.WaitForExit(5000)));
     }
+
+    /// <summary>The running host processes (Linux: the ones whose command line names the host).</summary>
+    private static IEnumerable<Process> HostProcesses() => Process.GetProcessesByName("dotnet").Where(p =>
+        File.Exists($"/proc/{p.Id}/cmdline") && File.ReadAllText($"/proc/{p.Id}/cmdline").Contains("UiPath.Studio.AssemblyCompiler.Host"));
 
     private async Task<IAssemblyCompilerHostIpcService> ConnectToHost()
     {

@@ -27,9 +27,4 @@ public class GeneratedAssembliesRepairService : IGeneratedAssembliesRepairServic
         }
         return generated;
     }
-
-    /// <summary>Drops what a previous repair left behind: the engine keeps nothing between repairs.</summary>
-    protected void Cleanup()
-    {
-    }
 }

@@ -92,4 +92,15 @@ public sealed class GeneratedAssembliesServiceProxy : GeneratedAssembliesRepairS
 
     private void ProcessExited(object sender, EventArgs e) =>
         _taskCompletionSource?.TrySetResult(RepairStatus.Exited);
+
+    private void Cleanup()
+    {
+        if (!_hostAdapter.IsValueCreated)
+        {
+            return;
+        }
+
+        _hostAdapter.Value.OnProcessTerminated -= ProcessExited;
+        _hostAdapter.Value.Close().GetAwaiter().GetResult();
+    }
 }
