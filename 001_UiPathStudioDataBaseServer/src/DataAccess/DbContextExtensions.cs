@@ -20,7 +20,7 @@ internal static class DbContextExtensions
             return starter ?? [];
         }
 
-        return new[] { context.FindById<TRecord>(invokerFileName) };
+        return context.FindById<TRecord>(invokerFileName) is { } record ? new[] { record } : [];
     }
 
     public static void InsertChunks<TRecord>(this IDbServiceContext context, IEnumerable<TRecord> records)

@@ -31,6 +31,8 @@ public sealed class QueryObjectReferencesJob : QueryReferenceJobBase<QueryObject
         };
     }
 
+    protected override bool FilterResult(ObjectReferenceDbRecord record) => record.References.Any(FilterReference);
+
     private bool FilterReference(ObjectReference r)
     {
         return _shouldQueryAll || _references.Contains(r.ObjectId);

@@ -228,7 +228,7 @@ namespace UiPath.Studio.DataBaseServer.Models.Jobs
                         if (IsMatch(expression.DefinedExpression, out double expFuzzyIndex))
                         {
                             this.AddElementSearchMatch<ActivityPropertyMatch>(searchContext, element, expression.DisplayName, null, expression.DefinedExpression, expFuzzyIndex)
-                                .DefinedExpression = expression.DefinedExpression;
+                                ?.DefinedExpression = expression.DefinedExpression;
                         }
                     }
                 }
@@ -320,7 +320,7 @@ namespace UiPath.Studio.DataBaseServer.Models.Jobs
                 if (!string.IsNullOrEmpty(content) && IsMatch(content, out var fuzzyIndex))
                 {
                     var match = AddElementSearchMatch<ActivityPropertyMatch>(searchContext, activity, property.DisplayName, (property as IMemberModelInternal)?.Name, content, fuzzyIndex);
-                    match.DefinedExpression = property.DefinedExpression;
+                    match?.DefinedExpression = property.DefinedExpression;
                 }
             }
 
@@ -359,6 +359,9 @@ namespace UiPath.Studio.DataBaseServer.Models.Jobs
                 if (!string.IsNullOrEmpty(content) && IsMatch(content, out var fuzzyIndex))
                 {
                     var match = AddElementSearchMatch<T>(searchContext, activity, model.DisplayName, (model as IMemberModelInternal)?.Name, content, fuzzyIndex);
+                    if (match == null)
+                        continue;
+
                     match.DefinedExpression = model.DefinedExpression;
 
                     callback?.Invoke(match);

@@ -148,7 +148,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
                 if (IsLocalTriggerActivity(activity))
                 {
                     var triggerId =
-                        activity?.Properties?.Concat(activity?.InternalProperties)?.OfType<IMemberModelInternal>()
+                        activity?.Properties?.Concat(activity?.InternalProperties ?? Enumerable.Empty<IPropertyModel>())?.OfType<IMemberModelInternal>()
                             ?.FirstOrDefault(p => p.Name == TriggerIdPropertyName)?.DefinedExpression;
 
                     if (triggerId != null)
@@ -328,7 +328,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
                     subModel.MetadataV2.Add(new PackageBindingProperty()
                     {
                         Name = "ParentResourceKey",
-                        Value = FormatParentResourceKey(model.BindingType, model.Key.Value)
+                        Value = FormatParentResourceKey(model.BindingType, model.Key?.Value)
                     });
                     
                     properties.Add(subModel);

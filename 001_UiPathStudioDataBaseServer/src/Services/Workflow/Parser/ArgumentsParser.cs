@@ -217,9 +217,9 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow.Parser
 
                 var argumentDictionaryKeyValue = keyProperty.GetValue(item) as string;
                 var argumentDictionaryValueValue = valueProperty.GetValue(item) as Argument;
-                // Direction comes from the runtime type of the value, not the dictionary's
-                // declared value type.
-                Type argumentDictionaryValueType = argumentDictionaryValueValue.GetType();
+                // Direction comes from the runtime type of the value, or from the dictionary's
+                // declared value type when the entry holds no value.
+                Type argumentDictionaryValueType = argumentDictionaryValueValue?.GetType() ?? itemType.GenericTypeArguments[1];
 
                 var argumentModel = CreateArgumentModel(argumentDictionaryValueType, argumentDictionaryKeyValue, argumentDictionaryValueValue);
                 result.Add(argumentModel);

@@ -68,7 +68,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow.Parser
 
             return new MemberModel
             {
-                Type = GetUnderlyingTypeAssemblyQualifiedName(expression.ResultType),
+                Type = expression.ResultType.AssemblyQualifiedName,
                 DisplayName = displayName ?? expression.DisplayName,
                 DefinedExpression = GetExpression(expression)
             };
