@@ -45,6 +45,8 @@ public sealed class AssemblyCompilerHostTests : IDisposable
     public async Task HostRepairsTheProjectsGeneratedAssembliesAndReportsEachProvider()
     {
         var host = await ConnectToHost();
+        // The host's assembly resolver listens before its first repair: an assembly found nowhere is not found.
+        Assert.Throws<FileNotFoundException>(() => Assembly.Load("Greeter.Missing"));
 
         var generated = await host.StartServicesRepair(Args(Path.Combine(_project, "project.json")));
 

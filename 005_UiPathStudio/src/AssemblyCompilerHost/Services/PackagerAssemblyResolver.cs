@@ -10,7 +10,7 @@ namespace UiPath.Studio.AssemblyCompilerHost.Services
 {
     internal sealed class PackagerAssemblyResolver : IPackagerAssemblyResolver
     {
-        private IEnumerable<string> _projectReferencedAssemblies;
+        private IEnumerable<string> _projectReferencedAssemblies = [];
         private readonly IAppDomain _appDomain;
         public PackagerAssemblyResolver(IAppDomain appDomain)
         {
