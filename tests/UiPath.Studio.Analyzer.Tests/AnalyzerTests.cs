@@ -3,6 +3,8 @@ using System.Diagnostics;
 using Newtonsoft.Json.Linq;
 using UiPath.Analyzer.Shared;
 using UiPath.Analyzer.Shared.Args;
+using UiPath.Studio.Activities.Api.Analyzer;
+using UiPath.Studio.Activities.Api.Analyzer.Rules;
 using UiPath.Studio.Analyzer.Configuration;
 using UiPath.Studio.Analyzer.Models;
 using UiPath.Studio.Analyzer.Rules;
@@ -141,6 +143,33 @@ public sealed class AnalyzerTests : IDisposable
     }
 
     [Fact]
+    public async Task RuleAndCounterWithoutParametersLoadOverTheirEntriesInTheUsersFile()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(ConfigFile));
+        File.WriteAllText(ConfigFile, """{ "Version": 2, "Rules": [ { "RuleId": "T-NOP-001" } ], "Counters": [ { "CounterId": "T-NOP-002" } ] }""");
+        var analyzer = Register().ResolveType<IWorkflowAnalyzer>();
+
+        await analyzer.LoadAssembliesAndConfiguration([typeof(AnalyzerTests).Assembly.Location], "Development", false);
+
+        Assert.Equal(["T-NOP-001", "T-NOP-002"], (await analyzer.GetRules()).Select(e => e.Id).Where(id => id.StartsWith("T-")));
+    }
+
+    [Fact]
+    public async Task ClientThatConnectsWhileMessagesAreSentLeavesTheOtherClientsTheirMessages()
+    {
+        var analyzer = Register().ResolveType<IWorkflowAnalyzer>();
+        var first = new Callback { Sending = () => Handshake(analyzer, new Callback()) };
+        Handshake(analyzer, first);
+        Handshake(analyzer, _callback);
+        await analyzer.LoadAssembliesAndConfiguration([], "Development", false);
+
+        Assert.True(await analyzer.AnalyzeProjectDefinition(Project(("Main.xaml", "[\"Hello\"]"))));
+
+        Assert.True(await _callback.Completed.Task.WaitAsync(TimeSpan.FromSeconds(30)));
+        Assert.Equal("SA-PRJ-002", Assert.Single(_callback.Messages).ErrorCode);
+    }
+
+    [Fact]
     public async Task AnalyzesTheDatabaseServersModelsAndReplaysUnchangedFilesFromTheCache()
     {
         var database = await StartDataBaseServer();
@@ -255,6 +284,25 @@ public sealed class AnalyzerTests : IDisposable
     private static string[] Ids(JObject config, string list)
         => config["EmbeddedRulesConfig"][list].Select(e => e.Value<string>("Id")).ToArray();
 
+    /// <summary>A client's handshake with the service, its callback given through the client's connection.</summary>
+    private static void Handshake(IWorkflowAnalyzer analyzer, IWorkflowAnalyzerCallback callback)
+        => analyzer.Handshake(new UiPath.Ipc.Message<HandshakeArgs>(new HandshakeArgs()) { Client = new Client(callback) });
+
+    private sealed class Client(object callback) : UiPath.Ipc.IClient
+    {
+        public T GetCallback<T>() where T : class => (T)callback;
+    }
+
+    /// <summary>Rules of a package that gives its rule and counter no parameters.</summary>
+    public sealed class RulesWithoutParameters : IRegisterAnalyzerConfiguration
+    {
+        public void Initialize(IAnalyzerConfigurationService service)
+        {
+            service.AddRule(new Rule<IWorkflowModel>("No parameters", "T-NOP-001", (_, _) => new InspectionResult()) { Parameters = null });
+            service.AddCounter(new Counter<IWorkflowModel>("No parameters", "T-NOP-002", (_, _) => new InspectionResult()) { Parameters = null });
+        }
+    }
+
     private sealed class AnalyzerClient(Callback callback) : IpcFactoryBase<IWorkflowAnalyzer, IWorkflowAnalyzerCallback>("Tests", callback, null, null)
     {
         protected override string AppName => "UiPath.Studio.Analyzer";
@@ -268,6 +316,7 @@ public sealed class AnalyzerTests : IDisposable
         public ConcurrentQueue<AnalyzerMessage> Messages { get; private set; } = new();
         public ConcurrentQueue<WorkItem> CompletedItems { get; private set; } = new();
         public TaskCompletionSource<bool> Completed { get; private set; } = new();
+        public Action Sending { get; init; }
 
         public void Reset() => (Messages, CompletedItems, Completed) = (new(), new(), new());
 
@@ -275,6 +324,7 @@ public sealed class AnalyzerTests : IDisposable
 
         public Task<bool> SendMessages(AnalyzerMessage[] messages)
         {
+            Sending?.Invoke();
             messages.ToList().ForEach(Messages.Enqueue);
             return Task.FromResult(true);
         }

@@ -204,7 +204,7 @@ namespace UiPath.Studio.Analyzer.Rules
                     ruleEntry.DefaultErrorLevel = rule.DefaultErrorLevel;
                     ruleEntry.DefaultIsEnabled = rule.DefaultIsEnabled;
                     ruleEntry.DocumentationLink = rule.DocumentationLink;
-                    foreach (var parameter in rule.Parameters)
+                    foreach (var parameter in rule.Parameters ?? [])
                     {
                         var parameterEntry = ruleEntry.Parameters.FirstOrDefault(p => p.Name == parameter.Key);
                         if (parameterEntry is null)
@@ -230,7 +230,7 @@ namespace UiPath.Studio.Analyzer.Rules
                     foreach (var ruleEntryParameter in ruleEntry.Parameters.ToList())
                     {
                         // remove parameters entries that no longer exist in the rule implementation, if any
-                        if (!rule.Parameters.ContainsKey(ruleEntryParameter.Name))
+                        if (rule.Parameters?.ContainsKey(ruleEntryParameter.Name) != true)
                         {
                             ruleEntry.Parameters.Remove(ruleEntryParameter);
                         }
@@ -314,7 +314,7 @@ namespace UiPath.Studio.Analyzer.Rules
                     counterEntry.Description = counter.Name;
                     counterEntry.DefaultIsEnabled = counter.DefaultIsEnabled;
                     counterEntry.DocumentationLink = counter.DocumentationLink;
-                    foreach (var parameter in counter.Parameters)
+                    foreach (var parameter in counter.Parameters ?? [])
                     {
                         var parameterEntry = counterEntry.Parameters.FirstOrDefault(p => p.Name == parameter.Key);
                         if (parameterEntry is null)

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Immutable;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -14,7 +15,7 @@ namespace UiPath.Studio.Analyzer.Service
 {
     internal sealed class CallbackSink : IWorkflowAnalyzerCallback, ICallbackSink
     {
-        private readonly List<IWorkflowAnalyzerCallback> _callbacks = new List<IWorkflowAnalyzerCallback>();
+        private ImmutableList<IWorkflowAnalyzerCallback> _callbacks = ImmutableList<IWorkflowAnalyzerCallback>.Empty;
         private readonly TaskFactory _taskFactory;
  
         private readonly Timer _timer;
@@ -73,15 +74,12 @@ namespace UiPath.Studio.Analyzer.Service
 
         public void AddAnalyzerCallback(IWorkflowAnalyzerCallback analyzerCallback)
         {
-            if (!_callbacks.Contains(analyzerCallback))
-            {
-                _callbacks.Add(analyzerCallback);
-            }
+            ImmutableInterlocked.Update(ref _callbacks, callbacks => callbacks.Contains(analyzerCallback) ? callbacks : callbacks.Add(analyzerCallback));
         }
 
         public void RemoveAnalyzerCallback(IWorkflowAnalyzerCallback analyzerCallback)
         {
-            _callbacks.Remove(analyzerCallback);
+            ImmutableInterlocked.Update(ref _callbacks, callbacks => callbacks.Remove(analyzerCallback));
         }
 
         public Task JobCompleted(WorkItem item)
