@@ -56,12 +56,11 @@ namespace UiPath.Studio.Analyzer.AssemblyLoading
         }
 
         /// <summary>
-        /// Unlike BeginEdit, this returns a null Task rather than a Task holding null. A caller
-        /// that awaits it directly will throw NullReferenceException.
+        /// Like BeginEdit, completes at once with null: there is no edit to end.
         /// </summary>
         public Task<IDisposable?> BeginEditAsync(string sourceId, IReadOnlyList<string> objectReferences)
         {
-            return null;
+            return Task.FromResult<IDisposable?>(null);
         }
 
         public void Focus(string sourceId, string objectReference)

@@ -26,9 +26,9 @@ namespace UiPath.Studio.Analyzer.Service
 
         public void Dispose()
         {
-            _disposeTask.Start();
             _cancellationTokenSource.Cancel();
             _cancellationTokenSource.Dispose();
+            _disposeTask.Start();
         }
 
         public async Task RunServer(string endpointName)
@@ -48,7 +48,10 @@ namespace UiPath.Studio.Analyzer.Service
             await Task.WhenAny(hostTask, _disposeTask);
 
             host.Dispose();
-            _cancellationTokenSource.Cancel();
+            if (!_cancellationTokenSource.IsCancellationRequested)
+            {
+                _cancellationTokenSource.Cancel();
+            }
         }
     }
 }

@@ -60,8 +60,11 @@ namespace UiPath.Studio.Analyzer.Workflow
                 WorkflowModel = workflowModel,
             };
 
-            workflowModel.Arguments = GetWorkflowArguments(activity);
-            workflowModel.ImportedNamespaces = TextExpression.GetNamespacesForImplementation(activity).ToList();
+            if (activity != null)
+            {
+                workflowModel.Arguments = GetWorkflowArguments(activity);
+                workflowModel.ImportedNamespaces = TextExpression.GetNamespacesForImplementation(activity).ToList();
+            }
 
             if (activity?.Implementation == null)
             {
@@ -108,6 +111,7 @@ namespace UiPath.Studio.Analyzer.Workflow
                 cancellationToken.ThrowIfCancellationRequested();
                 Workarounds.ExecuteWithNullReferenceExceptionRetry(() =>
                 {
+                    visited.Clear();
                     workflowModel.Root = ParseActivity(root, null, context, visited, cancellationToken);
                 }, false, 5, 1000).Wait();
                 visited.Clear();
@@ -486,7 +490,8 @@ namespace UiPath.Studio.Analyzer.Workflow
             var context = new ActivityContext
             {
                 WorkflowArguments = parentActivity.Context.WorkflowArguments,
-                Variables = parentActivity.Context.Variables.Union(parsedState.Variables).ToList()
+                Variables = parentActivity.Context.Variables.Union(parsedState.Variables).ToList(),
+                Project = parentActivity.Context.Project
             };
 
             parsedState.Context = context;
@@ -737,7 +742,7 @@ namespace UiPath.Studio.Analyzer.Workflow
                 };
                 if (property.Type.IsSubclassOf(ArgumentType))
                 {
-                    parsedArgument.DefaultValue = (property.Value as Argument)?.Expression?.ToString();
+                    parsedArgument.DefaultValue = GetExpression((property.Value as Argument)?.Expression);
                     SetArgumentDirection(property.Type, parsedArgument);
                 }
                 else
