@@ -61,14 +61,12 @@ namespace UiPath.Studio.Analyzer.Service
                 if (messagesToSend.Count > 0)
                 {
                     _timer.Start();
+
+                    // the send is counted before the lock is left, so the queue never looks empty with it uncounted
+                    Trace.TraceInformation("Analyzer timer send messages");
+
+                    SendMessagesInternal(messagesToSend.ToArray());
                 }
-            }
-
-            if (messagesToSend.Count > 0)
-            {
-                Trace.TraceInformation("Analyzer timer send messages");
-
-                SendMessagesInternal(messagesToSend.ToArray());
             }
         }
 
@@ -137,6 +135,7 @@ namespace UiPath.Studio.Analyzer.Service
 
         public void Dispose()
         {
+            _timer.Dispose();
         }
 
         public void Reset()
@@ -237,7 +236,12 @@ namespace UiPath.Studio.Analyzer.Service
 
         private void FlagJobEnd() => Interlocked.Decrement(ref _activeJobCount);
 
-        private bool ShouldTriggerWorkCompleted() =>
-            Interlocked.CompareExchange(ref _activeJobCount, 0, 0) == 0 && _messageQueue.IsEmpty;
+        private bool ShouldTriggerWorkCompleted()
+        {
+            lock (_timerLock)
+            {
+                return Interlocked.CompareExchange(ref _activeJobCount, 0, 0) == 0 && _messageQueue.IsEmpty;
+            }
+        }
     }
 }

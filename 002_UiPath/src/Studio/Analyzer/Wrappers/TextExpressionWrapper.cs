@@ -43,8 +43,8 @@ namespace UiPath.Studio.Analyzer.Wrappers
 
         public void UpdateNamespacesAndReferences(object target, object reference)
         {
-            TextExpression.SetReferencesForImplementation(target, GetReferencesForImplementation(reference));
-            TextExpression.SetNamespacesForImplementation(target, GetNamespacesForImplementation(reference));
+            SetReferencesForImplementation(target, GetReferencesForImplementation(reference));
+            SetNamespacesForImplementation(target, GetNamespacesForImplementation(reference));
         }
 
         public void UpdateTargetImplementationWithValuesFromActivityScope(object target, Activity activity)

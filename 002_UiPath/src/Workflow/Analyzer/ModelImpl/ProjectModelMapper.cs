@@ -123,6 +123,6 @@ internal sealed class ProjectModelMapper : IProjectModelMapper
             WebServiceType = a.WebServiceType
         });
 
-        return packageReferences?.Union(services ?? Enumerable.Empty<IDependency>())?.ToList();
+        return packageReferences?.Union(services ?? Enumerable.Empty<IDependency>())?.ToList() ?? services?.ToList();
     }
 }

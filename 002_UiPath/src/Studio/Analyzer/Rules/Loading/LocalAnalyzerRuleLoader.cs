@@ -109,6 +109,7 @@ public sealed class LocalAnalyzerRuleLoader : AnalyzerConfigurationService, ILoc
         
     public void SetAdditionalRuleFolder(string additionalRuleFolder, string? fileFilter = null)
     {
+        _hasScannedExternal &= additionalRuleFolder == _additionalRuleFolder && fileFilter == _fileFilter;
         _additionalRuleFolder = additionalRuleFolder;
         _fileFilter = fileFilter;
     }
