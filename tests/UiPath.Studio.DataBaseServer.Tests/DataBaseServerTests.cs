@@ -142,6 +142,18 @@ public sealed partial class DataBaseServerTests : IDisposable
     }
 
     [Fact]
+    public async Task AnArgumentsDefaultIsStoredAsItsExpressionText()
+    {
+        var server = await StartAndInit();
+        var main = Write("Main.xaml", Workflow("Main", "<Sequence />", """<x:Members><x:Property Name="in_Name" Type="InArgument(x:String)" /></x:Members>""")
+            .Replace("<Activity ", """<Activity xmlns:this="clr-namespace:" this:Main.in_Name="[Environment.UserName]" """));
+
+        var result = Assert.Single(await Query<QueryWorkflowModelResult>(server, new QueryWorkflowModelArgs { Workflows = [main] }));
+
+        Assert.Equal("Environment.UserName", result.WorkflowModel.Unwrap<WorkflowModel>().Arguments.Single().DefaultValue);
+    }
+
+    [Fact]
     public async Task InitAgainDropsTheRecordsOfMissingFilesAndOfFilesThatDidNotParse()
     {
         var server = await StartAndInit();

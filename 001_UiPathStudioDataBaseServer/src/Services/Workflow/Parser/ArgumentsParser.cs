@@ -65,9 +65,9 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow.Parser
 
                 if (property.Type.IsSubclassOf(ArgumentType))
                 {
-                    // Default value is the expression's ToString text, or null when no value or
-                    // expression is set.
-                    argModel.DefaultValue = (property.Value as Argument)?.Expression?.ToString();
+                    // Default value is the expression's text, as for variables, or null when no value
+                    // or expression is set.
+                    argModel.DefaultValue = ParserUtils.GetExpression((property.Value as Argument)?.Expression);
                     SetArgumentDirection(property.Type, argModel);
                 }
                 else
