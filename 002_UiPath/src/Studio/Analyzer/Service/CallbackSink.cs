@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Immutable;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
@@ -14,7 +15,7 @@ namespace UiPath.Studio.Analyzer.Service
 {
     internal sealed class CallbackSink : IWorkflowAnalyzerCallback, ICallbackSink
     {
-        private readonly List<IWorkflowAnalyzerCallback> _callbacks = new List<IWorkflowAnalyzerCallback>();
+        private ImmutableList<IWorkflowAnalyzerCallback> _callbacks = ImmutableList<IWorkflowAnalyzerCallback>.Empty;
         private readonly TaskFactory _taskFactory;
  
         private readonly Timer _timer;
@@ -60,28 +61,23 @@ namespace UiPath.Studio.Analyzer.Service
                 if (messagesToSend.Count > 0)
                 {
                     _timer.Start();
+
+                    // the send is counted before the lock is left, so the queue never looks empty with it uncounted
+                    Trace.TraceInformation("Analyzer timer send messages");
+
+                    SendMessagesInternal(messagesToSend.ToArray());
                 }
-            }
-
-            if (messagesToSend.Count > 0)
-            {
-                Trace.TraceInformation("Analyzer timer send messages");
-
-                SendMessagesInternal(messagesToSend.ToArray());
             }
         }
 
         public void AddAnalyzerCallback(IWorkflowAnalyzerCallback analyzerCallback)
         {
-            if (!_callbacks.Contains(analyzerCallback))
-            {
-                _callbacks.Add(analyzerCallback);
-            }
+            ImmutableInterlocked.Update(ref _callbacks, callbacks => callbacks.Contains(analyzerCallback) ? callbacks : callbacks.Add(analyzerCallback));
         }
 
         public void RemoveAnalyzerCallback(IWorkflowAnalyzerCallback analyzerCallback)
         {
-            _callbacks.Remove(analyzerCallback);
+            ImmutableInterlocked.Update(ref _callbacks, callbacks => callbacks.Remove(analyzerCallback));
         }
 
         public Task JobCompleted(WorkItem item)
@@ -139,6 +135,7 @@ namespace UiPath.Studio.Analyzer.Service
 
         public void Dispose()
         {
+            _timer.Dispose();
         }
 
         public void Reset()
@@ -239,7 +236,12 @@ namespace UiPath.Studio.Analyzer.Service
 
         private void FlagJobEnd() => Interlocked.Decrement(ref _activeJobCount);
 
-        private bool ShouldTriggerWorkCompleted() =>
-            Interlocked.CompareExchange(ref _activeJobCount, 0, 0) == 0 && _messageQueue.IsEmpty;
+        private bool ShouldTriggerWorkCompleted()
+        {
+            lock (_timerLock)
+            {
+                return Interlocked.CompareExchange(ref _activeJobCount, 0, 0) == 0 && _messageQueue.IsEmpty;
+            }
+        }
     }
 }
