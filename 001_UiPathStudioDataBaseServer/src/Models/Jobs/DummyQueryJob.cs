@@ -20,13 +20,13 @@ public sealed class DummyQueryJob : JobBase, IDbQueryJob<DummyQueryResult>
     public void Execute(IJobExecuteArgs<DummyQueryResult> args)
     {
         var cancellationToken = args.CancellationToken;
-        var iWorkflowsProcessed = 0;
-        var rWorkflowProcessed = 100.0 / this.QueryArgs.Workflows.Count;
+        var workflowsProcessed = 0;
+        var progressPerWorkflow = 100.0 / this.QueryArgs.Workflows.Count;
         foreach (var workflow in this.QueryArgs.Workflows)
         {
             args.OnProgressChanged?.Invoke(new JobProgress
             {
-                OperationName = $"Query {workflow}", Progress = (int)(iWorkflowsProcessed * rWorkflowProcessed)
+                OperationName = $"Query {workflow}", Progress = (int)(workflowsProcessed * progressPerWorkflow)
             });
             cancellationToken.ThrowIfCancellationRequested();
             for (int i = 0; i < 10000; i++)
@@ -38,7 +38,7 @@ public sealed class DummyQueryJob : JobBase, IDbQueryJob<DummyQueryResult>
             }
 
             Thread.Sleep(500);
-            iWorkflowsProcessed++;
+            workflowsProcessed++;
         }
     }
 }
