@@ -76,7 +76,7 @@ public sealed class JobRunner : IJobRunner, IDisposable
         if (TryStartQueryJob<QueryVariableReferencesArgs, QueryVariableReferencesResult>(queryArgs, context,
                 (jobContext, arg) => _jobFactory.QueryVariableReferencesJobFactory(jobContext, arg))) return;
         if (TryStartQueryJob<SearchWorflowContentArgs, SearchWorkflowContentResult>(queryArgs, context,
-                (jobContext, arg) => _jobFactory.QueryActivityPropertiesJobFactory(jobContext, arg))) return;
+                (jobContext, arg) => _jobFactory.SearchWorkflowContentJobFactory(jobContext, arg))) return;
         if (TryStartQueryJob<QueryObjectReferencesArgs, QueryObjectReferencesResult>(queryArgs, context,
                 (jobContext, arg) => _jobFactory.QueryObjectReferencesJobFactory(jobContext, arg))) return;
         if (TryStartQueryJob<QuerySyncObjectsArgs, QuerySyncObjectsResult>(queryArgs, context,

@@ -15,7 +15,7 @@ public sealed class JobFactory : IJobFactory
         QueryReferencedFilesJob.Factory queryReferencedFilesJobFactory,
         QueryObjectReferencesJob.Factory queryObjectReferencesJobFactory,
         QuerySyncObjectsJob.Factory querySyncObjectsJobFactory,
-        SearchWorkflowContentJob.Factory queryActivityPropertiesJobFactory,
+        SearchWorkflowContentJob.Factory searchWorkflowContentJobFactory,
         QueryActivityReferencesJob.Factory queryActivityReferencesJobFactory,
         QueryVariableReferencesJob.Factory queryVariableReferencesJobFactory,
         QueryPackageBindingReferencesJob.Factory queryPackageBindingReferencesJobFactory,
@@ -35,7 +35,7 @@ public sealed class JobFactory : IJobFactory
         QueryReferencedFilesJobFactory = queryReferencedFilesJobFactory;
         QueryObjectReferencesJobFactory = queryObjectReferencesJobFactory;
         QuerySyncObjectsJobFactory = querySyncObjectsJobFactory;
-        QueryActivityPropertiesJobFactory = queryActivityPropertiesJobFactory;
+        SearchWorkflowContentJobFactory = searchWorkflowContentJobFactory;
         QueryVariableReferencesJobFactory = queryVariableReferencesJobFactory;
         QueryActivityReferencesJobFactory = queryActivityReferencesJobFactory;
         QueryPackageBindingReferencesJobFactory = queryPackageBindingReferencesJobFactory;
@@ -53,7 +53,7 @@ public sealed class JobFactory : IJobFactory
     public QueryReferencedFilesJob.Factory QueryReferencedFilesJobFactory { get; }
     public QueryObjectReferencesJob.Factory QueryObjectReferencesJobFactory { get; }
     public QuerySyncObjectsJob.Factory QuerySyncObjectsJobFactory { get; }
-    public SearchWorkflowContentJob.Factory QueryActivityPropertiesJobFactory { get; }
+    public SearchWorkflowContentJob.Factory SearchWorkflowContentJobFactory { get; }
     public QueryWorkflowModelJob.Factory QueryWorkflowModelJobFactory { get; }
     public QueryTriggerModelJob.Factory QueryTriggerModelJobFactory { get; }
     public WriteJob.Factory WriteJobFactory { get; }

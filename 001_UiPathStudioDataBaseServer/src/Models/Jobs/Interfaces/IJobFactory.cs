@@ -11,7 +11,7 @@ public interface IJobFactory
     QueryReferencedFilesJob.Factory QueryReferencedFilesJobFactory { get; }
     QueryObjectReferencesJob.Factory QueryObjectReferencesJobFactory { get; }
     QuerySyncObjectsJob.Factory QuerySyncObjectsJobFactory { get; }
-    SearchWorkflowContentJob.Factory QueryActivityPropertiesJobFactory { get; }
+    SearchWorkflowContentJob.Factory SearchWorkflowContentJobFactory { get; }
     QueryWorkflowModelJob.Factory QueryWorkflowModelJobFactory { get; }
     QueryTriggerModelJob.Factory QueryTriggerModelJobFactory { get; }
     WriteJob.Factory WriteJobFactory { get; }
