@@ -64,24 +64,24 @@ public class InitJob : JobBase, IInitJob
     {
         try
         {
-            List<Assembly> _loadedAssemblies = [];
-            foreach (string assembliy in this.Args.Assemblies)
+            List<Assembly> loadedAssemblies = [];
+            foreach (string assemblyFile in this.Args.Assemblies)
             {
                 args.CancellationToken.ThrowIfCancellationRequested();
-                var loadedAssembly = TryLoadAssembly(assembliy);
+                var loadedAssembly = TryLoadAssembly(assemblyFile);
                 if (loadedAssembly != null)
                 {
-                    _loadedAssemblies.Add(loadedAssembly);
+                    loadedAssemblies.Add(loadedAssembly);
                 }
             }
 
             if (this.Args.RegisterMetadata)
             {
-                InitWithRegisterMetadata(args, _loadedAssemblies);
+                InitWithRegisterMetadata(args, loadedAssemblies);
             }
             else
             {
-                InitWithoutRegisterMetadata(_loadedAssemblies);
+                InitWithoutRegisterMetadata(loadedAssemblies);
             }
         }
         catch (OperationCanceledException)
