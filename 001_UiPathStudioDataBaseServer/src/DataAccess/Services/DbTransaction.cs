@@ -11,10 +11,10 @@ internal class DbTransaction: IDbTransaction
     private readonly bool _owned;
     private bool _open;
     private bool _disposed;
-    public DbTransaction(LiteDbContext _dbContext, bool _owned)
+    public DbTransaction(LiteDbContext dbContext, bool owned)
     {
-        this._dbContext = _dbContext;
-        this._owned = _owned;
+        this._dbContext = dbContext;
+        this._owned = owned;
         this._open = true;
     }
     public void Commit()
