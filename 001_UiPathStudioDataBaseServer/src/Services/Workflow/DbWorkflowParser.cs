@@ -55,7 +55,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
 
         public DbWorkflowParser(IFileSystem fileSystem, IFileLoader fileLoader,
                               IActivityObjectInspector activityObjectInspector,
-                              IPlatformDependentServicesFactory objectBrowserWorkflowServiceFactory,
+                              IPlatformDependentServicesFactory platformDependentServicesFactory,
                               IPackageBindingsMetadataRepository packageBindingsMetadataRepository,
                               IWorkflowParserIdBehavior parserBehavior,
                               Func<IXamlHashingService> xamlHashingServiceFactory,
@@ -66,7 +66,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             _fileLoader = fileLoader;
             _fileSystem = fileSystem;
             _activityObjectInspector = activityObjectInspector;
-            _platformWrapper = new Lazy<IPlatformWrapper>(() => objectBrowserWorkflowServiceFactory.CreatePlatformWrapper());
+            _platformWrapper = new Lazy<IPlatformWrapper>(() => platformDependentServicesFactory.CreatePlatformWrapper());
             _packageBindingsMetadataRepository = packageBindingsMetadataRepository;
             _parserBehavior = parserBehavior;
             _xamlHashingServiceFactory = xamlHashingServiceFactory;

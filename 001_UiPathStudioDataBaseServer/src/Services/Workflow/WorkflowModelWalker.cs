@@ -28,12 +28,12 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
         IDbPathService dbPathService,
         IExpressionService expressionService,
         IGlobalVariablesSerializer globalVariablesSerializer,
-        IPlatformDependentServicesFactory objectBrowserWorkflowServiceFactory)
+        IPlatformDependentServicesFactory platformDependentServicesFactory)
     {
         _dbPathService = dbPathService;
         _variableScanner = new VariableReferenceScanner(expressionService, globalVariablesSerializer, dbPathService);
         _storageScanner = new StorageVariableScanner();
-        _platformWrapper = new Lazy<IPlatformWrapper>(objectBrowserWorkflowServiceFactory.CreatePlatformWrapper);
+        _platformWrapper = new Lazy<IPlatformWrapper>(platformDependentServicesFactory.CreatePlatformWrapper);
     }
 
     public WorkflowModelWalkerResult Walk(IWorkflowModel workflowModel)
