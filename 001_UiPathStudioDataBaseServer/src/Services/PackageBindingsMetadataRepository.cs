@@ -58,10 +58,10 @@ namespace UiPath.Studio.DataBaseServer.Services
 
         private ActivityPackageBindings InitPackageBindingsMetadata()
         {
-            var packageBindingsMetadataService = _packageBindingsMetadataService.Items;
-            if (packageBindingsMetadataService is not null)
+            var packageBindings = _packageBindingsMetadataService.Items;
+            if (packageBindings is not null)
             {
-                return packageBindingsMetadataService;
+                return packageBindings;
             }
 
             try
