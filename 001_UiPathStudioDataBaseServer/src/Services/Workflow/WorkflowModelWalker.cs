@@ -227,12 +227,12 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
 
         foreach (var packageBinding in activityModel.PackageBindings)
         {
-            var file = new PackageBindingReference();
-            file.CopyFrom(packageBinding);
+            var reference = new PackageBindingReference();
+            reference.CopyFrom(packageBinding);
             var dictionary = context.Result.PackageBindingReferences;
-            if (!dictionary.TryGetValue(file.Id, out _))
+            if (!dictionary.TryGetValue(reference.Id, out _))
             {
-                dictionary[file.Id] = file;
+                dictionary[reference.Id] = reference;
             }
         }
     }
