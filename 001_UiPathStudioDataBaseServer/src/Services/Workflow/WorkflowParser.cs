@@ -86,7 +86,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             var delegateArgumentsList = new List<ArgumentModel>();
             var propertiesList = new List<PropertyModel>();
             var dynamicArguments = new List<ArgumentModel>();
-            var argumentsList = new List<ArgumentModel>();
+            var internalArguments = new List<ArgumentModel>();
             var internalProperties = new List<PropertyModel>();
 
             var activityType = activity.GetType();
@@ -127,7 +127,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
                 else if (_argumentsParser.TryParseArguments(propertyDescriptor, activity, out var argumentModels))
                 {
                     if (!propertyDescriptor.IsBrowsable)
-                        argumentsList.AddRange(argumentModels);
+                        internalArguments.AddRange(argumentModels);
                     else
                         dynamicArguments.AddRange(argumentModels);
                 }
@@ -206,7 +206,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
             parsedRoot.Arguments = dynamicArguments;
             parsedRoot.Variables = parsedVariablesList;
             parsedRoot.DelegateArguments = delegateArgumentsList;
-            parsedRoot.InternalArguments = argumentsList;
+            parsedRoot.InternalArguments = internalArguments;
             parsedRoot.InternalProperties = internalProperties;
             parsedRoot.Children = children;
             parsedRoot.Parent = parent;
