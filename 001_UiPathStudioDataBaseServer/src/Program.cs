@@ -55,8 +55,7 @@ namespace UiPath.Studio.DataBaseServer
             var tasks = new System.Collections.Generic.List<Task>(count);
             for (uint index = 0; index < count; index++)
             {
-                Task t = serviceLocator.ResolveType<IIpcServer>().RunServer(DataBaseIpcFactory.FormatEndpoint(options.Endpoint, index + 1));
-                tasks.Add(t);
+                tasks.Add(serviceLocator.ResolveType<IIpcServer>().RunServer(DataBaseIpcFactory.FormatEndpoint(options.Endpoint, index + 1)));
             }
 
             await Task.WhenAll(tasks);

@@ -138,13 +138,11 @@ internal sealed class DataBaseRecordFactory(IDbPathService dbPathService) : IDbR
             (triggerModel.Local is null && triggerModel.Start is null && triggerModel.Integration is null))
             return null;
 
-        var record = new TriggerReferenceDbRecord
+        return new TriggerReferenceDbRecord
         {
             InvokerFileName = dbPathService.GetFileId(parseJobResult.FileName),
             TriggerModels = [triggerModel]
         };
-
-        return record;
     }
 
     public IReadOnlyCollection<JsonDbRecord> CreateStorageReferenceRecords(ParseJobResult parseJobResult)

@@ -120,7 +120,7 @@ internal static class DatabaseRecordChunkUtils
         Func<IEnumerable<TItem>, TRecord> createRecord)
         where TRecord : IHasChunkId
     {
-        var referenceChunks = references
+        return references
             .Select((x, i) => new
             {
                 Index = i, Value = x
@@ -133,8 +133,6 @@ internal static class DatabaseRecordChunkUtils
                 return record;
             })
             .ToList();
-
-        return referenceChunks;
     }
 
     #endregion

@@ -105,8 +105,7 @@ namespace UiPath.Studio.DataBaseServer.Services
                             var fullPath = _fileSystem.Path.Combine(projectFolder, record.FileName.TrimStart('.', '/'));
                             if (record.HasParseError || !_fileSystem.File.Exists(fullPath))
                             {
-                                var recordFileName = record.FileName;
-                                DeleteFileData(dbContext, recordFileName); // this will delete all references to that file
+                                DeleteFileData(dbContext, record.FileName); // this will delete all references to that file
                             }
                         }
                         catch (Exception ex)

@@ -82,8 +82,7 @@ public sealed class ParseJob : JobBase, IParseJob
 
         try
         {
-            var record = _dbRecordFactory.CreateWorkflowRecord(jobResult);
-            jobResult.WorkflowRecord = record;
+            jobResult.WorkflowRecord = _dbRecordFactory.CreateWorkflowRecord(jobResult);
         }
         catch (Exception ex)
         {

@@ -115,15 +115,13 @@ namespace UiPath.Studio.DataBaseServer.Models.Jobs
 
         private T CreateMatch<T>(string name, string internalName, string matchedContent, double fuzzyIndex) where T : SearchMatch, new()
         {
-            var match = new T
+            return new T
             {
                 FuzzyIndex = fuzzyIndex,
                 Name = name,
                 InternalName = internalName,
                 MatchedContent = UiPath.Studio.App.Search.TextSearchUtils.GetMatchLineWithEllipsis(_searchText, matchedContent, _searchOptions)
             };
-
-            return match;
         }
 
         protected override SearchWorkflowContentResult CreateResult(WorkflowDbRecord record)

@@ -49,7 +49,7 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
     {
         CompositeActivityId activityId = workflowElement.GetCompositeId();
         string dynamicActivityId = GetDynamicActivityId(workflowElement);
-        ActivityReference activityReference = new()
+        return new ActivityReference
         {
             Id = activityId,
             NearestId = activityId ?? GetNearestId(workflowElement),
@@ -62,8 +62,6 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
             ParentNames = context.Parents.Select(p => p.Parent.DisplayName).ToList(),
             SupportsSyncObjects = (workflowElement as IActivityModel)?.SupportsSyncObjects ?? false
         };
-
-        return activityReference;
     }
 
     private string GetDynamicActivityId(IWorkflowElement element)
