@@ -8,7 +8,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
     /// </summary>
     public interface IXamlHashingService : IDisposable
     {
-        byte[] ComputeHash(FileInfoBase fileName);
+        byte[] ComputeHash(FileInfoBase file);
 
         byte[] ComputeHash(string fileName);
     }

@@ -27,13 +27,13 @@ namespace UiPath.Studio.DataBaseServer.Services.Workflow
 
         public byte[] ComputeHash(string fileName) => ComputeHash((FileInfoBase)new FileSystem().FileInfo.New(fileName)) ?? [];
 
-        public byte[] ComputeHash(FileInfoBase fileName)
+        public byte[] ComputeHash(FileInfoBase file)
         {
             XElement xamlMarkup;
 
             try
             {
-                using (var stream = fileName.OpenRead())
+                using (var stream = file.OpenRead())
                 {
                     xamlMarkup = XElement.Load(stream);
                 }
