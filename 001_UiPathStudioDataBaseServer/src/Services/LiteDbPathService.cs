@@ -81,9 +81,9 @@ namespace UiPath.Studio.DataBaseServer.Services
             return fileName;
         }
 
-        public void SetDbFileName(string fileName)
+        public void SetDbFileName(string dbFolder)
         {
-            DbFileName = _fileSystem.Path.Combine(fileName, BuildDbFileName());
+            DbFileName = _fileSystem.Path.Combine(dbFolder, BuildDbFileName());
         }
 
         public string SetProjectFolder(string projectFolder)

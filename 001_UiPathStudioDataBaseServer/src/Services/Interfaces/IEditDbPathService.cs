@@ -2,7 +2,7 @@ namespace UiPath.Studio.DataBaseServer.Services.Interfaces;
 
 public interface IEditDbPathService : IDbPathService
 {
-    void SetDbFileName(string fileName);
+    void SetDbFileName(string dbFolder);
 
     string SetProjectFolder(string projectFolder);
 }
