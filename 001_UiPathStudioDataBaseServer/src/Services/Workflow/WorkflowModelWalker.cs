@@ -28,12 +28,12 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
         IDbPathService dbPathService,
         IExpressionService expressionService,
         IGlobalVariablesSerializer globalVariablesSerializer,
-        IPlatformDependentServicesFactory objectBrowserWorkflowServiceFactory)
+        IPlatformDependentServicesFactory platformDependentServicesFactory)
     {
         _dbPathService = dbPathService;
         _variableScanner = new VariableReferenceScanner(expressionService, globalVariablesSerializer, dbPathService);
         _storageScanner = new StorageVariableScanner();
-        _platformWrapper = new Lazy<IPlatformWrapper>(objectBrowserWorkflowServiceFactory.CreatePlatformWrapper);
+        _platformWrapper = new Lazy<IPlatformWrapper>(platformDependentServicesFactory.CreatePlatformWrapper);
     }
 
     public WorkflowModelWalkerResult Walk(IWorkflowModel workflowModel)
@@ -49,7 +49,7 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
     {
         CompositeActivityId activityId = workflowElement.GetCompositeId();
         string dynamicActivityId = GetDynamicActivityId(workflowElement);
-        ActivityReference activityReference = new()
+        return new ActivityReference
         {
             Id = activityId,
             NearestId = activityId ?? GetNearestId(workflowElement),
@@ -62,8 +62,6 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
             ParentNames = context.Parents.Select(p => p.Parent.DisplayName).ToList(),
             SupportsSyncObjects = (workflowElement as IActivityModel)?.SupportsSyncObjects ?? false
         };
-
-        return activityReference;
     }
 
     private string GetDynamicActivityId(IWorkflowElement element)
@@ -227,12 +225,12 @@ internal sealed class WorkflowModelWalker : IWorkflowModelWalker
 
         foreach (var packageBinding in activityModel.PackageBindings)
         {
-            var file = new PackageBindingReference();
-            file.CopyFrom(packageBinding);
+            var reference = new PackageBindingReference();
+            reference.CopyFrom(packageBinding);
             var dictionary = context.Result.PackageBindingReferences;
-            if (!dictionary.TryGetValue(file.Id, out _))
+            if (!dictionary.TryGetValue(reference.Id, out _))
             {
-                dictionary[file.Id] = file;
+                dictionary[reference.Id] = reference;
             }
         }
     }
