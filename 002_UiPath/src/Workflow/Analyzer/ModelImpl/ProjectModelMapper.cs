@@ -115,7 +115,7 @@ internal sealed class ProjectModelMapper : IProjectModelMapper
             Version = a.Version,
         });
 
-        var services = projectWorkItem.WebServices?.Select(a => (IDependency) new WebServiceRerefenceModel
+        var services = projectWorkItem.WebServices?.Select(a => (IDependency) new WebServiceReferenceModel
         {
             Name = a.Name,
             Assemblies = a.Assemblies as IReadOnlyCollection<string>,

@@ -1,6 +1,6 @@
 namespace UiPath.Studio.Analyzer.Models;
 
-internal sealed class WebServiceRerefenceModel : IWebServiceRerefence
+internal sealed class WebServiceReferenceModel : IWebServiceRerefence
 {
     public string Name { get; set; }
     public string WebDocumentUri { get; set; }
