@@ -5,7 +5,7 @@ using UiPath.Studio.Analyzer.Models;
 
 namespace UiPath.Studio.Analyzer.Execution;
 
-internal static class JobExtentions
+internal static class JobExtensions
 {
     internal static void UpdateAnalyzerMessage<T>(this RuleJob<T> job, ExecutionResult executionResult, AnalyzerMessage message)
         where T : IInspectionObject
