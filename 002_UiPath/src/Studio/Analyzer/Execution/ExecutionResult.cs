@@ -24,7 +24,7 @@ internal sealed class ExecutionResult
 
     public string DocumentationLink { get; set; }
 
-    public IProcessingJob Affectedjob { get; set; }
+    public IProcessingJob AffectedJob { get; set; }
 
     public List<IProcessingJob> NextJobs { get; set; } = new();
 
@@ -39,7 +39,7 @@ internal sealed class ExecutionResult
         HasErrors = true,
         ErrorLevel = TraceLevel.Error,
         Messages = new List<string> { message },
-        Affectedjob = job
+        AffectedJob = job
     };
 
     public static ExecutionResult Warning(IProcessingJob job, Exception exception) => new()
@@ -47,6 +47,6 @@ internal sealed class ExecutionResult
         HasErrors = true,
         ErrorLevel = TraceLevel.Warning,
         Messages = new List<string> { exception.Message },
-        Affectedjob = job
+        AffectedJob = job
     };
 }

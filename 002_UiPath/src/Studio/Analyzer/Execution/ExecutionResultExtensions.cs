@@ -129,7 +129,7 @@ internal static class ExecutionResultExtensions
             DocumentationLink = executionResult.DocumentationLink,
         };
 
-        switch (executionResult.Affectedjob)
+        switch (executionResult.AffectedJob)
         {
             case RuleJob<IActivityModel> activityJob:
             {
@@ -217,7 +217,7 @@ internal static class ExecutionResultExtensions
             Metadata = metadataContent,
         };
 
-        if (executionResult.Affectedjob is MetadataJob<IProjectModel> job)
+        if (executionResult.AffectedJob is MetadataJob<IProjectModel> job)
         {
             job.UpdateMetadataMessage(analyzerMessage);
         }

@@ -75,7 +75,7 @@ internal sealed class JobRunner : IJobRunner
             }
 
             // a workflow job's own result only counts when the file could not be analyzed: the file is then left out of the cache
-            if (result.Affectedjob is not AnalyzeWorkflowJob || result.HasErrors)
+            if (result.AffectedJob is not AnalyzeWorkflowJob || result.HasErrors)
             {
                 _executionResultsCache.SaveResult(result);
             }

@@ -112,7 +112,7 @@ namespace UiPath.Studio.Analyzer.Service
 
         private static bool ShouldSaveResult(ExecutionResult executionResult, out string filePath)
         {
-            switch (executionResult.Affectedjob)
+            switch (executionResult.AffectedJob)
             {
                 case RuleJob<IActivityModel> activityModelJob:
                     filePath = activityModelJob.FileName;
@@ -141,7 +141,7 @@ namespace UiPath.Studio.Analyzer.Service
         }
 
         private static bool IsMetadataResult(ExecutionResult executionResult) => 
-            executionResult.Affectedjob is MetadataJob<IProjectModel>;
+            executionResult.AffectedJob is MetadataJob<IProjectModel>;
 
         private class FileExecutionResultsCache
         {

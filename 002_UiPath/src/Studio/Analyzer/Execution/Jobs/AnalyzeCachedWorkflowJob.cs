@@ -30,7 +30,7 @@ internal sealed class AnalyzeCachedWorkflowJob : JobBase
         var result = new ExecutionResult
         {
             HasErrors = false,
-            Affectedjob = this,
+            AffectedJob = this,
             ErrorLevel = System.Diagnostics.TraceLevel.Off,
         };
 

@@ -35,7 +35,7 @@ internal sealed class AnalyzeProjectDefinitionJob : JobBase
         var result = new ExecutionResult
         {
             HasErrors = false,
-            Affectedjob = this,
+            AffectedJob = this,
             ErrorLevel = TraceLevel.Off,
         };
         if (this.IsCancellationRequested())

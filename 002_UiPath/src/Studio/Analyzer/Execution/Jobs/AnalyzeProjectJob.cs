@@ -51,7 +51,7 @@ internal sealed class AnalyzeProjectJob : JobBase
         var executionResult = new ExecutionResult
         {
             HasErrors = false,
-            Affectedjob = this,
+            AffectedJob = this,
             ErrorLevel = TraceLevel.Off
         };
 

@@ -58,7 +58,7 @@ internal class AnalyzeWorkflowJob : JobBase
         var result = new ExecutionResult
         {
             HasErrors = false,
-            Affectedjob = this,
+            AffectedJob = this,
             ErrorLevel = TraceLevel.Off
         };
         if (!string.IsNullOrEmpty(_parserResult.Error))

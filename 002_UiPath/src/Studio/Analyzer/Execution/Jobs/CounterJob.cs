@@ -43,7 +43,7 @@ internal sealed class CounterJob<T> : JobBase
             ErrorLevel = TraceLevel.Info,
             RecommendationMessage = Studio.Analyzer.LocalizationResources.strings.CounterDescription,
             DocumentationLink = analyzerResult.DocumentationLink,
-            Affectedjob = this
+            AffectedJob = this
         };
     }
 }

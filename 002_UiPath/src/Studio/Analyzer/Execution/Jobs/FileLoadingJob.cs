@@ -43,7 +43,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
                 return ExecutionResult.Cancelled();
             }
 
-            var result = new ExecutionResult { Messages = loadFileResult.Messages, Affectedjob = this, ErrorLevel = TraceLevel.Off };
+            var result = new ExecutionResult { Messages = loadFileResult.Messages, AffectedJob = this, ErrorLevel = TraceLevel.Off };
             if (loadFileResult.HasErrors)
             {
                 result.HasErrors = true;

@@ -32,7 +32,7 @@ internal sealed class LightValidationJob : JobBase
 
     protected override ExecutionResult ExecuteInternal()
     {
-        var executionResult = new ExecutionResult { Affectedjob = this };
+        var executionResult = new ExecutionResult { AffectedJob = this };
         try
         {
             Ticket.CancellationToken.ThrowIfCancellationRequested();

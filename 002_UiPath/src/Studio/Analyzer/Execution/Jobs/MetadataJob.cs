@@ -36,7 +36,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
                             HasErrors = false,
                             InspectionMessages = messages,
                             ErrorLevel = TraceLevel.Verbose,
-                            Affectedjob = this
+                            AffectedJob = this
                         };
             }
             catch (Exception ex)

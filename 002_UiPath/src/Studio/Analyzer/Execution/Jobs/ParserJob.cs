@@ -52,7 +52,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
 
         protected override ExecutionResult ExecuteInternal()
         {
-            var executionResult = new ExecutionResult { HasErrors = false, Affectedjob = this, ErrorLevel = TraceLevel.Off };
+            var executionResult = new ExecutionResult { HasErrors = false, AffectedJob = this, ErrorLevel = TraceLevel.Off };
 
             ParserResult parserResult;
             try

@@ -35,7 +35,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
 
         protected override ExecutionResult ExecuteInternal()
         {
-            var result = new ExecutionResult { HasErrors = false, Affectedjob = this, ErrorLevel = TraceLevel.Off };
+            var result = new ExecutionResult { HasErrors = false, AffectedJob = this, ErrorLevel = TraceLevel.Off };
 
             if (IsCancellationRequested())
             {

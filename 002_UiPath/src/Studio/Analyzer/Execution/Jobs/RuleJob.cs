@@ -49,7 +49,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
                     : string.Format(RecommendationMessageWithRuleUrl, inspectionResult.RecommendationMessage,
                         strings.LearnMore, inspectionResult.DocumentationLink),
                 DocumentationLink = inspectionResult.DocumentationLink,
-                Affectedjob = this
+                AffectedJob = this
             };
         }
     }
