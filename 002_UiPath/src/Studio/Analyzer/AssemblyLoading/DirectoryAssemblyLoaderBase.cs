@@ -22,8 +22,8 @@ public abstract class DirectoryAssemblyLoaderBase
         try
         {
             var assemblyPaths = _fileSystem.Directory.GetFiles(path, fileFilter ?? "*.dll", SearchOption.AllDirectories);
-            var runtimAssemblies = _fileSystem.Directory.GetFiles(RuntimeEnvironment.GetRuntimeDirectory(), "*.dll");
-            var resolver = new PathAssemblyResolver(assemblyPaths.Union(runtimAssemblies));
+            var runtimeAssemblies = _fileSystem.Directory.GetFiles(RuntimeEnvironment.GetRuntimeDirectory(), "*.dll");
+            var resolver = new PathAssemblyResolver(assemblyPaths.Union(runtimeAssemblies));
             using var mlc = new MetadataLoadContext(resolver);
 
             foreach (var name in assemblyPaths)

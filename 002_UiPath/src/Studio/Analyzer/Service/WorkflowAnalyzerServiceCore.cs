@@ -178,11 +178,11 @@ namespace UiPath.Studio.Analyzer.Service
             }
         }
 
-        private async Task SendCallbackMessageAsync(Exception ex, string messsage)
+        private async Task SendCallbackMessageAsync(Exception ex, string message)
         {
             var analyzerMessage = new AnalyzerMessage
             {
-                Description = $"{messsage}.{Environment.NewLine} {ex}",
+                Description = $"{message}.{Environment.NewLine} {ex}",
                 ErrorSeverity = TraceLevel.Error,
             };
             await _workflowAnalyzerCallback.SendMessage(analyzerMessage);

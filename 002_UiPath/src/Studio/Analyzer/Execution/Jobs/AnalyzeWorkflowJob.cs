@@ -143,11 +143,11 @@ internal class AnalyzeWorkflowJob : JobBase
             {
                 foreach (var varRule in _ruleConfigurationService.GetActiveRules<IVariableContainer>(state).Where(r => _filter(r)))
                 {
-                    var vvarRuleJob = _variableContainerRuleJobFactory(Ticket);
-                    vvarRuleJob.Rule = varRule;
-                    vvarRuleJob.InspectionObject = state;
-                    vvarRuleJob.FileName = FileName;
-                    processingJobs.Add(vvarRuleJob);
+                    var varRuleJob = _variableContainerRuleJobFactory(Ticket);
+                    varRuleJob.Rule = varRule;
+                    varRuleJob.InspectionObject = state;
+                    varRuleJob.FileName = FileName;
+                    processingJobs.Add(varRuleJob);
                 }
             }
         }

@@ -19,10 +19,10 @@ internal sealed class LightValidationJob : JobBase
     private readonly string _path;
     private readonly Lazy<IErrorSourceFactoryService> _errorsFactory;
 
-    public LightValidationJob(ILightValidationService ligthValidation, ITextExpressionClassMethods textExpression, IActivityLoader activityLoader, IAssemblyLoader assemblyLoader, Lazy<IErrorSourceFactoryService> errorsFactory, ITicket ticket, string path) 
+    public LightValidationJob(ILightValidationService lightValidation, ITextExpressionClassMethods textExpression, IActivityLoader activityLoader, IAssemblyLoader assemblyLoader, Lazy<IErrorSourceFactoryService> errorsFactory, ITicket ticket, string path) 
         : base(ticket)
     {
-        _lightValidationService = ligthValidation;
+        _lightValidationService = lightValidation;
         _textExpressionClassMethods = textExpression;
         _activityLoader = activityLoader;
         _assemblyLoader = assemblyLoader;

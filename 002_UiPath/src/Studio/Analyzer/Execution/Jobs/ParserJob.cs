@@ -108,11 +108,11 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
             var activeWorkflowRules = this._ruleConfigurationService.GetActiveRules(workflowModel);
             foreach (var workflowRule in activeWorkflowRules)
             {
-                var paralelRuleJob = this._workflowRuleJobFactory(this.Ticket);
-                paralelRuleJob.Rule = workflowRule;
-                paralelRuleJob.InspectionObject = workflowModel;
-                paralelRuleJob.FileName = this.LoadResult.FileName;
-                workflowJobs.Add(paralelRuleJob);
+                var parallelRuleJob = this._workflowRuleJobFactory(this.Ticket);
+                parallelRuleJob.Rule = workflowRule;
+                parallelRuleJob.InspectionObject = workflowModel;
+                parallelRuleJob.FileName = this.LoadResult.FileName;
+                workflowJobs.Add(parallelRuleJob);
             }
             return workflowJobs;
         }
@@ -134,11 +134,11 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
             var activeActivityRules = this._ruleConfigurationService.GetActiveRules(activityModel);
             foreach (var activityRule in activeActivityRules)
             {
-                var paralelRuleJob = this._activityRuleJobFactory(this.Ticket);
-                paralelRuleJob.Rule = activityRule;
-                paralelRuleJob.InspectionObject = activityModel;
-                paralelRuleJob.FileName = this.LoadResult.FileName;
-                processingJobs.Add(paralelRuleJob);
+                var parallelRuleJob = this._activityRuleJobFactory(this.Ticket);
+                parallelRuleJob.Rule = activityRule;
+                parallelRuleJob.InspectionObject = activityModel;
+                parallelRuleJob.FileName = this.LoadResult.FileName;
+                processingJobs.Add(parallelRuleJob);
             }
             this.Ticket.CancellationToken.ThrowIfCancellationRequested();
 
