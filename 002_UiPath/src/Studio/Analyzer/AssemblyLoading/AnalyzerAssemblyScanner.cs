@@ -113,9 +113,9 @@ namespace UiPath.Studio.Analyzer.AssemblyLoading
                         {
                             try
                             {
-                                var elo = Activator.CreateInstance(potentialInjectionPoint) as IRegisterWorkflowDesignApi;
+                                var registerApiObj = Activator.CreateInstance(potentialInjectionPoint) as IRegisterWorkflowDesignApi;
                                 var workflowDesignApi = _workflowDesignApiFactory(svc);
-                                elo.Initialize(workflowDesignApi);
+                                registerApiObj.Initialize(workflowDesignApi);
                             }
                             catch (Exception e)
                             {

@@ -342,7 +342,7 @@ namespace UiPath.Studio.Analyzer.Rules
                 else
                 {
                     // the counter was not found in the config file => create an entry for it in the configuration
-                    var ruleData = new CounterEntry()
+                    var counterData = new CounterEntry()
                     {
                         DefaultIsEnabled = counter.DefaultIsEnabled,
                         Description = counter.Name,
@@ -355,7 +355,7 @@ namespace UiPath.Studio.Analyzer.Rules
                     {
                         foreach (var parameter in counter.Parameters)
                         {
-                            ruleData.Parameters.Add(new ParameterEntry
+                            counterData.Parameters.Add(new ParameterEntry
                             {
                                 Name = parameter.Key,
                                 ParameterLocalizedName = parameter.Value?.LocalizedDisplayName,
@@ -365,8 +365,8 @@ namespace UiPath.Studio.Analyzer.Rules
                         }
                     }
 
-                    _filterService?.Accept(ruleData);
-                    _ruleConfig.Counters.Add(ruleData);
+                    _filterService?.Accept(counterData);
+                    _ruleConfig.Counters.Add(counterData);
                 }
             }
 

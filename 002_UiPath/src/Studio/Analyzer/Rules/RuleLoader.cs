@@ -54,17 +54,17 @@ internal sealed class RuleLoader : AnalyzerConfigurationService, IRuleLoader
 
             assemblyList.AddRange(_assemblyLoader.GetRuleAssemblies().Select(pair => pair.Assembly));
 
-            var odataqueryrules = new List<Action<IAnalyzerConfigurationService>>();
+            var registrationActions = new List<Action<IAnalyzerConfigurationService>>();
 
             var asms = assemblyList.Distinct().ToList();
-            foreach (var x in asms)
+            foreach (var assembly in asms)
             {
-                odataqueryrules.AddRange(_assemblyScanner.ScanAssembly(x, asms));
+                registrationActions.AddRange(_assemblyScanner.ScanAssembly(assembly, asms));
             }
 
-            foreach (var x in odataqueryrules)
+            foreach (var registrationAction in registrationActions)
             {
-                x(this);
+                registrationAction(this);
             }
 
             _rulesLoaded = true;

@@ -126,8 +126,8 @@ namespace UiPath.Studio.Analyzer.Service
                     filePath = workflowModelJob.FileName;
                     return true;
 
-                case CounterJob<IActivityModel> counterParserJob:
-                    filePath = counterParserJob.FileName;
+                case CounterJob<IActivityModel> activityCounterJob:
+                    filePath = activityCounterJob.FileName;
                     return true;
 
                 case AnalyzeWorkflowJob analyzeWorkflowJob:

@@ -27,12 +27,12 @@ namespace UiPath.Studio.Analyzer.Service
 
         private readonly SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
 
-        public WorkflowAnalyzerServiceCore(IRuleConfigurationService ruleConfigurationService, IFileSystem fileSystem, IWorkflowAnalyzerCallback workflowAnalyzerCallback, IAnalyzerExecutionManager analysisContextFactory, IAnalyzerActivitiesSettingsService  apiSettingsService)
+        public WorkflowAnalyzerServiceCore(IRuleConfigurationService ruleConfigurationService, IFileSystem fileSystem, IWorkflowAnalyzerCallback workflowAnalyzerCallback, IAnalyzerExecutionManager analyzerExecutionManager, IAnalyzerActivitiesSettingsService  apiSettingsService)
         {
             _ruleConfigurationService = ruleConfigurationService;
             _fileSystem = fileSystem;
             _workflowAnalyzerCallback = workflowAnalyzerCallback;
-            _analyzerExecutionManager = analysisContextFactory;
+            _analyzerExecutionManager = analyzerExecutionManager;
             _apiSettingsService = apiSettingsService;
         }
 

@@ -617,9 +617,9 @@ namespace UiPath.Studio.Analyzer.Workflow
                     var values = value.AsDynamic().Values.RealObject as IEnumerable;
                     var zip = keys.Cast<object>().Zip(values.Cast<object>(), (f, s) => (key: f, value: s));
 
-                    foreach (var (key, valy) in zip)
+                    foreach (var (key, caseNode) in zip)
                     {
-                        outConnections.Add(new ConnectionImpl(parseLocal((FlowNode)valy, key), key));
+                        outConnections.Add(new ConnectionImpl(parseLocal((FlowNode)caseNode, key), key));
                     }
                 }
             }

@@ -49,8 +49,8 @@ internal sealed class AnalyzerExecutionManager : IAnalyzerExecutionManager, IWor
         return await Task.Run(async () =>
         {
             Prepare(projectWorkItem.Files.Length + 1);
-            var wm = await _jobStarter.StartWorkflowAnalyzeJobs(projectWorkItem, fileTickets, projectSummary);
-            _jobStarter.StartProjectAnalyzeJob(projectTicket.Value, projectWorkItem, projectSummary, wm);
+            var projectWorkflowsModel = await _jobStarter.StartWorkflowAnalyzeJobs(projectWorkItem, fileTickets, projectSummary);
+            _jobStarter.StartProjectAnalyzeJob(projectTicket.Value, projectWorkItem, projectSummary, projectWorkflowsModel);
             return true;
         });
     }
