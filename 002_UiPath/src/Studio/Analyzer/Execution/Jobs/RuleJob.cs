@@ -36,7 +36,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
 
             InspectionResult inspectionResult;
             inspectionResult = Rule.Inspect(InspectionObject, Rule);
-            inspectionResult.DocumentationLink ??= _urlService.GetRulesHelpUrl(_applicationInfoService.CurrentVersion, ((AnalyzerInspector)Rule).Id);
+            inspectionResult.DocumentationLink ??= _urlService.GetRulesHelpUrl(_applicationInfoService.CurrentVersion, Rule.Id);
 
             return new ExecutionResult
             {
