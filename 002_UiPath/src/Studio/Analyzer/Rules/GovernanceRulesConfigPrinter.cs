@@ -55,9 +55,7 @@ namespace UiPath.Studio.Analyzer.Rules
             rulesConfig.Rules.AddRange(rules);
             rulesConfig.Counters.AddRange(counters);
             
-            var json = JsonConvert.SerializeObject(config);
-
-            return json;
+            return JsonConvert.SerializeObject(config);
         }
 
         private static GovernanceCounterEntry ConvertToGovernanceCounterEntry(ConfigurationEntry entry) => new()

@@ -64,8 +64,7 @@ namespace UiPath.Studio.Analyzer.Execution.Jobs
                     ProjectFilePath = _projectSummary.ProjectFilePath,
                     ExceptionHandlerWorkflowName = _projectSummary.ExceptionHandlerWorkflowName
                 };
-                var projectModel2 = projectModel;
-                var createdJobs = CreateProjectAnalysisJobs(projectModel2);
+                var createdJobs = CreateProjectAnalysisJobs(projectModel);
                 result.NextJobs = createdJobs.ToList();
 
                 Trace.WriteLine(string.Format(LocalizationResources.strings.ParserSuccessfull, result.NextJobs.Count));

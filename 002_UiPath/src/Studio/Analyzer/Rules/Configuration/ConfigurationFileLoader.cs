@@ -127,8 +127,7 @@ namespace UiPath.Studio.Analyzer.Rules.Configuration;
 
             var ruleConfig = jObject.ToObject<RuleConfig>();
             SaveConfiguration(ruleConfig!);
-            jObject = JObject.FromObject(ruleConfig!);
-            return jObject;
+            return JObject.FromObject(ruleConfig!);
         }
 
         private static RuleConfig RemoveDuplicateEntries(RuleConfig ruleConfig)
