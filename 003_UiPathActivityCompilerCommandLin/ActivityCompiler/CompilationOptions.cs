@@ -33,7 +33,7 @@ namespace UiPath.ActivityCompiler
         public IEnumerable<string> OutOfBandReferences { get; set; }
         public bool GenerateBindings { get; set; }
         public bool GenerateSourcesForDebug { get; set; }
-        public bool CompileLongStrigsToResources { get; set; }
+        public bool CompileLongStringsToResources { get; set; }
         public bool CompileAllExpressionsToSingleAssembly { get; set; }
         public string ProjectNameOriginal { get; set; }
     }

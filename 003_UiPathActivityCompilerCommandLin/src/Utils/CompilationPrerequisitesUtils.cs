@@ -45,7 +45,7 @@ namespace UiPath.ActivityCompiler.CommandLine.Utils
                 OutOfBandReferences = programArgs.OutOfBandReferences,
                 GenerateBindings = ShouldGenerateBindings(programArgs),
                 GenerateSourcesForDebug = programArgs.GenerateSourcesForDebug,
-                CompileLongStrigsToResources = programArgs.CompileLongStrigsToResources,
+                CompileLongStringsToResources = programArgs.CompileLongStrigsToResources,
                 CompileAllExpressionsToSingleAssembly = programArgs.CompileAllExpressionsToSingleAssembly,
                 ProjectNameOriginal = programArgs.ProjectNameOriginal ?? programArgs.LibraryName
             };
