@@ -68,7 +68,7 @@ namespace UiPath.ActivityCompiler.CommandLine
             Environment.Exit(exitCode);
         }
 
-        internal static int RunCompiler(TraceListener consoleTracer, LoggingScope scope, ICommandLineCompiler projectCompiler, string[] args)
+        internal static int RunCompiler(TraceListener consoleTracer, LoggingScope scope, ICommandLineCompiler commandLineCompiler, string[] args)
         {
             try
             {
@@ -77,12 +77,12 @@ namespace UiPath.ActivityCompiler.CommandLine
                     .MapResult(
                         (CommandLineOptions opts) =>
                         {
-                            projectCompiler.RunCompiler(scope, opts);
+                            commandLineCompiler.RunCompiler(scope, opts);
                             return SuccessExitCode;
                         },
                         (StudioOptions opts) =>
                         {
-                            projectCompiler.RunCompilerWithFile(scope, opts);
+                            commandLineCompiler.RunCompilerWithFile(scope, opts);
                             return SuccessExitCode;
                         },
                         (errs) => HandleParseError(scope, errs)
