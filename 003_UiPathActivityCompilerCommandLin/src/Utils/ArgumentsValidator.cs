@@ -13,7 +13,7 @@ namespace UiPath.ActivityCompiler.CommandLine.Utils
 {
     public static class ArgumentsValidator
     {
-        private static readonly string RegexSingleTrailingSeparator =
+        private static readonly string RegexSingleLeadingSeparator =
             $"^(?![{Regex.Escape(Path.DirectorySeparatorChar.ToString())}{Regex.Escape(Path.AltDirectorySeparatorChar.ToString())}]{{2}})[{Regex.Escape(Path.DirectorySeparatorChar.ToString())}{Regex.Escape(Path.AltDirectorySeparatorChar.ToString())}]";
 
         internal static void ValidateArguments(LoggingScope scope, CommandLineOptions programArgs)
@@ -72,7 +72,7 @@ namespace UiPath.ActivityCompiler.CommandLine.Utils
 
         private static string NormalizeFolder(string folder)
         {
-            return Regex.Replace(folder, RegexSingleTrailingSeparator, string.Empty);
+            return Regex.Replace(folder, RegexSingleLeadingSeparator, string.Empty);
         }
 
         private static void ValidateVersion(CommandLineOptions programArgs)
