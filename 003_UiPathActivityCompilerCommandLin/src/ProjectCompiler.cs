@@ -204,8 +204,8 @@ namespace UiPath.ActivityCompiler.CommandLine
                         var entry = builder.BuildList(listBuilderScope, programArgs.MapperEntries, pathToCompileMapperEntries: false, pathToCompileWorkflows: false);
                         result.AddMapperEntries(entry);
 
-                        var wtc = builder.BuildList(listBuilderScope, programArgs.WorkflowsToCompile, pathToCompileMapperEntries: false, pathToCompileWorkflows: false);
-                        result.AddWorkflowsToCompileRange(wtc);
+                        var workflowsToCompile = builder.BuildList(listBuilderScope, programArgs.WorkflowsToCompile, pathToCompileMapperEntries: false, pathToCompileWorkflows: false);
+                        result.AddWorkflowsToCompileRange(workflowsToCompile);
                     }
                 })
                 .ExecuteLoadXamlDependencies(loadXamlDependenciesScope =>
