@@ -121,14 +121,13 @@ namespace UiPath.ActivityCompiler.CommandLine
 
         private static int LogExceptionAndGetExitCode(Logger logger, Exception ex)
         {
-            var retCode = ErrorExitCode;
             LogException(logger, ex);
             if (ex is NameDoesNotExistCSharpCompilationException)
             {
                 return NameDoesNotExistCSharpCompilationErrorExitCode;
             }
 
-            return retCode;
+            return ErrorExitCode;
         }
 
         private static void LogException(Logger logger, Exception e)
