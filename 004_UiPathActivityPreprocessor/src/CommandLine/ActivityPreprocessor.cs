@@ -144,7 +144,7 @@ public class ActivityPreprocessor : IActivityPreprocessor
 
     private static IEnumerable<string> GetAssemblyReferencesFromXaml(IEnumerable<IWorkflowDocument> documents)
     {
-        var referencesNode = new HashSet<string>();
+        var references = new HashSet<string>();
         foreach (var document in documents)
         {
             if (CodeSourceParseUtil.IsCodeSourceFile(document.DocumentPath))
@@ -155,11 +155,11 @@ public class ActivityPreprocessor : IActivityPreprocessor
             var assemblyReferences = document.Document.GetElementsByTagName("TextExpression.ReferencesForImplementation")[0]?.FirstChild?.FirstChild;
             for (var referenceNode = assemblyReferences; referenceNode != null; referenceNode = referenceNode.NextSibling)
             {
-                referencesNode.Add(referenceNode.InnerText);
+                references.Add(referenceNode.InnerText);
             }
         }
 
-        return referencesNode.ToList();
+        return references.ToList();
     }
 
     private sealed class WorkflowDocumentComparer : IEqualityComparer<IWorkflowDocument>
