@@ -89,7 +89,7 @@ public class ActivityPreprocessor : IActivityPreprocessor
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
             var dependencies = Enumerable.Empty<Assembly>();
-            LoggingManager.ExecuteLoadStep(mainScope, compilerScope =>
+            LoggingManager.ExecuteLoadStep(mainScope, loadScope =>
             {
                 void LoadXamlDependenciesScope(LoggingScope loadXamlDependenciesScope)
                 {
@@ -107,7 +107,7 @@ public class ActivityPreprocessor : IActivityPreprocessor
 
                 LoggingManager.ExecuteLoadWorkflowDependencies(
                     LoggingManager.ExecuteLoadWorkflows(
-                        LoggingManager.ExecuteLoadProjectDependencies(compilerScope, loadDependenciesScope =>
+                        LoggingManager.ExecuteLoadProjectDependencies(loadScope, loadDependenciesScope =>
                         {
                             assemblyResolver = new AssemblyResolver(loadDependenciesScope, generateDependenciesJson: true);
                             dependencies = assemblyResolver.LoadDependencies(programArgs.Dependencies);
@@ -119,7 +119,7 @@ public class ActivityPreprocessor : IActivityPreprocessor
                         loaderScope =>
                         {
                             var loader = new WorkflowDocumentPreprocessor(programArgs.ProjectDirectory, programArgs.ProjectName);
-                            var factory = new DocumentTemplateMergeRequestFactory(programArgs.Language, loader, compilerScope);
+                            var factory = new DocumentTemplateMergeRequestFactory(programArgs.Language, loader, loadScope);
 
                             var documentTemplateMergeRequest = programArgs.MergeRequests.Select(factory.Create).ToList();
 
