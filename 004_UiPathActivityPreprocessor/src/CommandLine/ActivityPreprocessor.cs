@@ -121,9 +121,7 @@ public class ActivityPreprocessor : IActivityPreprocessor
                             var loader = new WorkflowDocumentPreprocessor(programArgs.ProjectDirectory, programArgs.ProjectName);
                             var factory = new DocumentTemplateMergeRequestFactory(programArgs.Language, loader, loadScope);
 
-                            var documentTemplateMergeRequest = programArgs.MergeRequests.Select(factory.Create).ToList();
-
-                            result.AddWorkflowDocumentRange(documentTemplateMergeRequest);
+                            result.AddWorkflowDocumentRange(programArgs.MergeRequests.Select(factory.Create).ToList());
                         }),
                     LoadXamlDependenciesScope);
             });
