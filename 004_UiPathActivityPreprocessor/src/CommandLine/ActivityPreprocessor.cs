@@ -181,15 +181,15 @@ public class ActivityPreprocessor : IActivityPreprocessor
 
     private sealed class PreprocessorPrerequisite
     {
-        private readonly List<DocumentTemplateMergeRequest> _documentTemplateMergeRequest = new List<DocumentTemplateMergeRequest>();
+        private readonly List<DocumentTemplateMergeRequest> _mergeRequests = new List<DocumentTemplateMergeRequest>();
         private readonly List<CodeGenerationRequest> _codeGenerationRequests = new List<CodeGenerationRequest>();
 
-        public ICollection<DocumentTemplateMergeRequest> MergeRequests => _documentTemplateMergeRequest;
+        public ICollection<DocumentTemplateMergeRequest> MergeRequests => _mergeRequests;
         public ICollection<CodeGenerationRequest> CodeGenerationRequests => _codeGenerationRequests;
 
         internal void AddWorkflowDocumentRange(List<DocumentTemplateMergeRequest> mergeRequests)
         {
-            _documentTemplateMergeRequest.AddRange(mergeRequests);
+            _mergeRequests.AddRange(mergeRequests);
         }
 
         internal void AddCodeDocumentRange(IEnumerable<CodeGenerationRequest> codeGenerationRequests)
