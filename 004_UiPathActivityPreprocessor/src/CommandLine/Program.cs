@@ -25,7 +25,7 @@ internal static class Program
     static void Main(string[] args)
     {
         var exitCode = SuccessExitCode;
-        using (var e2eTracer = MainE2EScope.Create().SetMain())
+        using (var e2eScope = MainE2EScope.Create().SetMain())
         {
             LoggingManager.ExecuteMain(scope =>
             {
@@ -58,7 +58,7 @@ internal static class Program
                 var activityPreprocessor = serviceLocator.ResolveType<IActivityPreprocessor>();
                 exitCode = RunPreprocessor(consoleTracer, scope, activityPreprocessor, args);
             });
-            e2eTracer.Activity?.SetStatus(exitCode == SuccessExitCode ? ActivityStatusCode.Ok : ActivityStatusCode.Error);
+            e2eScope.Activity?.SetStatus(exitCode == SuccessExitCode ? ActivityStatusCode.Ok : ActivityStatusCode.Error);
         }
         Environment.Exit(exitCode);
     }
