@@ -55,8 +55,7 @@ internal static class Program
                 };
 
                 serviceLocator.ResolveType<IExecutionTemplateWorkflowGenerator>();
-                var activityPreprocessor = serviceLocator.ResolveType<IActivityPreprocessor>();
-                exitCode = RunPreprocessor(consoleTracer, scope, activityPreprocessor, args);
+                exitCode = RunPreprocessor(consoleTracer, scope, serviceLocator.ResolveType<IActivityPreprocessor>(), args);
             });
             e2eScope.Activity?.SetStatus(exitCode == SuccessExitCode ? ActivityStatusCode.Ok : ActivityStatusCode.Error);
         }
