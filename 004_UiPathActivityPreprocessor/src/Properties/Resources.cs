@@ -19,8 +19,6 @@ internal static class Resources
     /// <summary>{0} has no execution template; it is left as it is.</summary>
     internal static string MergeRequest_NoTemplate => ResourceManager.GetString(nameof(MergeRequest_NoTemplate), Culture);
 
-    /// <summary>The execution template {0} is written in {1}, but the project's expressions are in {2}.</summary>
-
     /// <summary>The execution template {0} has no {1} element to put the workflow in.</summary>
     internal static string TemplatedWorkflowBuilder_NoPlaceholder => ResourceManager.GetString(nameof(TemplatedWorkflowBuilder_NoPlaceholder), Culture);
 
