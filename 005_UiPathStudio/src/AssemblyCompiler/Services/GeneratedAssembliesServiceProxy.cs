@@ -43,8 +43,7 @@ public sealed class GeneratedAssembliesServiceProxy : GeneratedAssembliesRepairS
         {
             processId = await InitializeConnectionToServer(assemblyCompilerHostServerIdentity, project);
 
-            var generatedAssemblies = await RepairGeneratedAssemblies(initArgs, progress, ct);
-            return generatedAssemblies;
+            return await RepairGeneratedAssemblies(initArgs, progress, ct);
         }
         finally
         {
@@ -69,12 +68,11 @@ public sealed class GeneratedAssembliesServiceProxy : GeneratedAssembliesRepairS
 
     private async Task<IEnumerable<string>> RepairGeneratedAssemblies(AssemblyCompilerHostServerInitArgs initArgs, IProgress<string> progress, CancellationToken cancellationToken)
     {
-        var generatedAssemblies = await _hostAdapter.Value.StartServicesRepair(initArgs, new AssemblyCompilerHostServiceCallArgs
+        return await _hostAdapter.Value.StartServicesRepair(initArgs, new AssemblyCompilerHostServiceCallArgs
         {
             CancellationToken = cancellationToken,
             OnProgressChanged = jobProgress => progress.Report(jobProgress.AssembliesProviderName)
         });
-        return generatedAssemblies;
     }
 
     private static AssemblyCompilerHostServerInitArgs CreateRepairArgs(string projectPath, string[] assemblies, ProjectPackage[] packages) => new()

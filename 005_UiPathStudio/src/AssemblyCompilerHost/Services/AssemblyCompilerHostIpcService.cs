@@ -77,8 +77,7 @@ public sealed class AssemblyCompilerHostIpcService : IAssemblyCompilerHostIpcSer
                                                                CancellationToken ct = default)
     {
         _packagerAssemblyResolver.Initialize(referencedAssemblies);
-        var generatedAssemblies = await _generatedAssembliesRepairService.RepairAllAssemblies(project ,progress, ct);
-        return generatedAssemblies;
+        return await _generatedAssembliesRepairService.RepairAllAssemblies(project, progress, ct);
     }
 
     private DetachedProjectModel GetDetachedProjectModel(string projectPath, string[] assemblies, ProjectPackage[] packages)
