@@ -40,19 +40,19 @@ public static class Program
         }
     }
 
-    private static async Task Run(CliOptions o)
+    private static async Task Run(CliOptions options)
     {
-        var sl = ServiceLocator.New();
-        ServiceRegistry.Register(sl);
+        var serviceLocator = ServiceLocator.New();
+        ServiceRegistry.Register(serviceLocator);
 
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-        if (!string.IsNullOrEmpty(o.Culture))
+        if (!string.IsNullOrEmpty(options.Culture))
         {
-            CultureInfo.CurrentUICulture = new CultureInfo(o.Culture);
+            CultureInfo.CurrentUICulture = new CultureInfo(options.Culture);
         }
 
-        var ipcServer = sl.ResolveType<IIpcServer>();
-        var endpointName = AssemblyCompilerHostIpcFactory.FormatEndpoint(o.Endpoint, 1);
+        var ipcServer = serviceLocator.ResolveType<IIpcServer>();
+        var endpointName = AssemblyCompilerHostIpcFactory.FormatEndpoint(options.Endpoint, 1);
         await ipcServer.RunServer(endpointName);
     }
 }
