@@ -33,7 +33,7 @@ namespace UiPath.Studio.AssemblyCompilerHost.Services
                     Trace.TraceWarning(ex.ToString());
                 }
             }
-            return _appDomain.GetAssemblies().FirstOrDefault(assemblyInfo => assemblyInfo.GetCachedShortName().Equals(assemblyName));
+            return _appDomain.GetAssemblies().FirstOrDefault(assembly => assembly.GetCachedShortName().Equals(assemblyName));
         }
         public void Initialize(IEnumerable<string> referencedAssemblies)
         {
